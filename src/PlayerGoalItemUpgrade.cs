@@ -1,0 +1,53 @@
+using UniRx;
+using UnityEngine;
+
+public class PlayerGoalItemUpgrade : PlayerGoalItem
+{
+    public PlayerGoalItemUpgrade(
+        PlayerGoalData data, PlayerGoalState state,
+        GameService game, RewardService rewards,
+        GameObject root
+    )
+    {
+        Data = data;
+        State = state;
+        
+        BindGoalLong();
+
+        // The cast throws if the goal is not an UpgradeGoal; any other currency sets up no
+        // tracking.
+        var goal = (UpgradeGoal)Data.Goal;
+        if (goal.UpgradeCurrency == CurrencyType.Coin)
+        {
+            game.Player.CashUpgradeItems.ObserveAdd()
+                .TakeUntil(StopTracking)
+                .Subscribe(_ => ProgressCurrentAmount())
+                .AddTo(root);
+        }
+        else if (goal.UpgradeCurrency == CurrencyType.Seed)
+        {
+            game.Player.SeedUpgradeItems.ObserveAdd()
+                .TakeUntil(StopTracking)
+                .Subscribe(_ => ProgressCurrentAmount())
+                .AddTo(root);
+        }
+        else if (goal.UpgradeCurrency == CurrencyType.Gem)
+        {
+            // CombineLatest waits until both streams have emitted, then checks on each new value
+            // from either. A later spend can therefore count again against an earlier gem shop
+            // reward.
+            rewards.RewardGiven
+                .TakeUntil(StopTracking)
+                .CombineLatest(game.Spend,
+                    (rg, spend) => 
+                        rg.Source == IncomeType.GemShopPurchase || 
+                        (spend.c == CurrencyType.Gacha && 
+                         spend.spendType == "OpenGacha" &&
+                         spend.spendDetail == "UniquePiece")
+                )
+                .Where(gemUpg => gemUpg)
+                .Subscribe(_ => ProgressCurrentAmount())
+                .AddTo(root);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A weight of zero or less leaves the value out of initialisation and readiness.
+/// </summary>
+public class WeightedObject<T> {
+	public double weight;
+	public T value;
+}
