@@ -1,7 +1,6 @@
 using System;
 using UniRx;
 using UnityEngine;
-using UnityEngine.Networking;
 using Zenject;
 #pragma warning disable 649
 

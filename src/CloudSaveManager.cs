@@ -3,7 +3,6 @@ using System.Net;
 using System.Collections.Generic;
 using System.Text;
 using Zenject;
-using ModestTree;
 using UniRx;
 using UnityEngine;
 

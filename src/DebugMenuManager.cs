@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Big;
 using FarmAway;
-using FarmAway.Net;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using UniRx;
-using ModestTree;
 
 public class DebugMenuManager : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Security.Cryptography;
-using Boomlagoon.JSON;
 using UnityEngine;
 using UniRx;
 

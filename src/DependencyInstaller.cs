@@ -1,7 +1,6 @@
 using FarmAway;
 using Zenject;
 using UnityEngine;
-using ModestTree;
 using UniRx;
 
 /// <summary>
@@ -87,6 +86,7 @@ public class DependencyInstaller : AbstractDependencyInstaller
 		bindSingle<GiftingService>();
 		bindSingle<SessionService>();
 		bindSingle<AppsFlyerRunner>();
+		bindSingle<XPromoService>();
     }
     
     private void bindPlayerData(PlayerData player)

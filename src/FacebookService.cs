@@ -8,7 +8,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Zenject.Internal;
 
 using Random = UnityEngine.Random;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using Zenject;
 using System;
 using Debug = UnityEngine.Debug;
-using Facebook.Unity.Other;
 using Facebook.Unity;
 using UniRx;
 using System.Collections.Generic;

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Zenject;
 
@@ -154,6 +156,10 @@ public class GameSettings : BaseSettings
 
     public bool XPromoDirectToAppStore = false;
 
+    public float XPromoDuration = 30f;
+
+    public List<string> XPromotedApps = new List<string> { "BA", "CA", "SA" };
+
     public string FacebookPage = "https://www.facebook.com/farmawaygame/";
 
 	public string CloudSyncUrl = "https://cloudsync.example/";
@@ -260,6 +266,8 @@ public class GameSettings : BaseSettings
 
             XPromotedApp = j.asString("XPromotedApp", () => defaults.XPromotedApp),
             XPromoDirectToAppStore = j.asBool("XPromoDirectToAppStore", () => defaults.XPromoDirectToAppStore),
+            XPromoDuration = j.asFloat("XPromoDuration", () => defaults.XPromoDuration),
+            XPromotedApps = j.asCustom("XPromotedApps", a => a.list.Select(app => app.str).ToList(), () => defaults.XPromotedApps),
 
             FacebookPage = j.asString("FacebookPage", () => defaults.FacebookPage),
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenject;
 using UniRx;
-using AssetBundles;
 
 /// <summary>
 /// Manager for the gift sending and receiving UI, Game UI side (=other is FB UI)

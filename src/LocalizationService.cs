@@ -9,10 +9,12 @@ using ArabicSupport;
 public class LocalizationService {
 
     [Inject] public BaseData player;
+    [Inject] private SaveLoad saveLoad;
 
     public Dictionary<string, string> texts = new Dictionary<string, string>();
     public List<string> SupportedLanguages = new List<string>();
     private bool isArabic;
+    private string selectedLanguageName;
 
     [Inject]
     public void Init() {
@@ -84,6 +86,22 @@ public class LocalizationService {
     public string Language() {
         return new[] { selectedLanguage(), osLanguage(), defaultLanguage() }
             .First(l => SupportedLanguages.Contains(l));
+    }
+
+    /// <summary>
+    /// Only stages the choice; ChangeLanguage applies it.
+    /// </summary>
+    public void SelectLanguage(int index) {
+        selectedLanguageName = SupportedLanguages[index];
+    }
+
+    /// <summary>
+    /// Applies the staged language to the player, saves it and reloads the texts in it.
+    /// </summary>
+    public void ChangeLanguage() {
+        player.Language = selectedLanguageName;
+        saveLoad.Save(player, "language");
+        Init();
     }
 
     public string Text(string key, params object[] args) {

@@ -161,7 +161,7 @@ public class NotificationService : IInitializable {
 
             var friendsPlayingGame = FBService.GetFriendsPlayingGame();
             if (friendsPlayingGame != null) {
-                foreach (var friend in friendsPlayingGame) {
+                foreach (Dictionary<string, object> friend in friendsPlayingGame) {
                     if (friend.ContainsKey("first_name")) {
                         friends.Add((string) friend["first_name"]);
                     }

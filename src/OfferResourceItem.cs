@@ -1,4 +1,3 @@
-using ModestTree;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,9 +1,8 @@
+using System;
 using OmniataSDK;
 using UnityEngine;
 using Zenject;
 using UniRx;
-using Spine.Unity.Modules;
-using Spine;
 
 public class OmniataChannels : IInitializable {
 

@@ -52,6 +52,9 @@ public class PlayerData : BaseData
 	public int InvitesSent;
 
 	public ReactiveProperty<int> PlayerGoalStep;
+	public ReactiveProperty<int> MegaPlayerGoalStep;
+	public ReactiveProperty<int> PlayerGoalsCompleted;
+	public ReactiveProperty<int> LifetimeShoeboxes;
 
 	public List<string> CurrentPlotNames;
 	public List<string> NonDefaultPlotsDiscoveredThisSeason;
@@ -66,6 +69,8 @@ public class PlayerData : BaseData
 	public ReactiveProperty<float> DurableSunBonusMultiplier;
 	public ReactiveProperty<float> DurableCloudBonusMultiplier;
 	public float DurableShoeboxFromAdChance; //-1 default for null
+	public ReactiveProperty<float> DurableMarketSeedMultiplier;
+	public ReactiveProperty<float> DurableOfflineCoinMultiplier;
 
 	public int LifeTimeGiftsSent;
 	public int LifeTimeGiftsOpened;
@@ -117,6 +122,9 @@ public class PlayerData : BaseData
 		InvitesSent = 0;
 		// PlayerGoalStep starts at -1 before any goal step.
 		PlayerGoalStep = new ReactiveProperty<int> (-1);
+		MegaPlayerGoalStep = new ReactiveProperty<int> (0);
+		PlayerGoalsCompleted = new ReactiveProperty<int> (0);
+		LifetimeShoeboxes = new ReactiveProperty<int> (0);
 		CurrentPlotNames = new List<string> ();
 		NonDefaultPlotsDiscoveredThisSeason = new List<string> ();
 		AchievementServicePermissionState = false;
@@ -130,6 +138,8 @@ public class PlayerData : BaseData
 		DurableCloudBonusMultiplier = new ReactiveProperty<float> (1f);
 		// -1 is the default meaning no chance set, per the field comment.
 		DurableShoeboxFromAdChance = -1f;
+		DurableMarketSeedMultiplier = new ReactiveProperty<float> (1f);
+		DurableOfflineCoinMultiplier = new ReactiveProperty<float> (1f);
 		LifeTimeGiftsSent = 0;
 		LifeTimeGiftsOpened = 0;
 		GiftsPopUpTimeStamp = 0L;

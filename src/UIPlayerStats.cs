@@ -72,15 +72,15 @@ public class UIPlayerStats : MonoBehaviour
 		(from earnings in this.game.Player.LifetimeEarnings
 		select BigString.ToString(earnings, 3)).SubscribeToText(this.lifetimeEarnings).AddTo(this);
 		this.game.Player.PlayerGoalsCompleted.SubscribeToText(this.goalsCompleted).AddTo(this);
-		(from seeds in this.game.Player.CumulativePrestigePoints
+		(from seeds in this.game.Player.ObserveEveryValueChanged(p => p.CumulativePrestigePoints)
 		select BigString.ToString(seeds, 3)).SubscribeToText(this.lifetimeSeeds).AddTo(this);
-		this.game.Player.LifeTimeGiftsOpened.SubscribeToText(this.giftsOpened).AddTo(this);
-		this.game.Player.LifeTimeGiftsSent.SubscribeToText(this.giftsSent).AddTo(this);
+		this.game.Player.ObserveEveryValueChanged(p => p.LifeTimeGiftsOpened).SubscribeToText(this.giftsOpened).AddTo(this);
+		this.game.Player.ObserveEveryValueChanged(p => p.LifeTimeGiftsSent).SubscribeToText(this.giftsSent).AddTo(this);
 		(from s in this.game.Player.LifetimeShoeboxes
 		select (s != 0) ? s.ToString() : "N/A").SubscribeToText(this.lifetimeShoeboxes).AddTo(this);
 		this.gacha.UnlockedIngredients.SubscribeToText(this.plotsUnlocked).AddTo(this);
 		this.game.Player.Experience.SubscribeToText(this.playerExp).AddTo(this);
-		this.game.Player.TapsInLifetime.SubscribeToText(this.lifetimeTaps).AddTo(this);
+		this.game.Player.ObserveEveryValueChanged(p => p.TapsInLifetime).SubscribeToText(this.lifetimeTaps).AddTo(this);
 		(from time in from _ in Observable.Interval(TimeSpan.FromSeconds(60.0)).StartWith(0L)
 			select this.game.Player.MinutesInGame + (int)new TimeSpan(this.timeService.NowUTC().Ticks - this.game.Player.LastSessionStart.Value).TotalMinutes
 		select (int)(time / 60L)).SubscribeToText(this.hoursPlayed).AddTo(this);

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using UniRx.Triggers;
-using UniRx.Toolkit;
 using Zenject;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;

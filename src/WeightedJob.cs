@@ -41,8 +41,8 @@ class WeightedJob
         // gives 0/0.
         float max = jobs.Aggregate(0f, (accu, wj) => accu + wj.Weight);
 
-        return jobs.Aggregate(new UniRx.Tuple<float, IObservable<float>>(0f, Observable.Return(0f)),
-        (agg, sj) => new UniRx.Tuple<float, IObservable<float>>(
+        return jobs.Aggregate(new Tuple<float, IObservable<float>>(0f, Observable.Return(0f)),
+        (agg, sj) => new Tuple<float, IObservable<float>>(
             agg.Item1 + sj.Weight,
             agg.Item2.Concat(sj.weightedJob().Select(p => itemScale * p + agg.Item1 + startStep))
         )).

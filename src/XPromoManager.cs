@@ -1,4 +1,3 @@
-using FGAudio;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
