@@ -109,6 +109,12 @@ public class GameService : IInitializable {
 
 	public float lastSecsAwayWithRain { get; private set; }
 
+	public ReactiveProperty<UpgradeStep> CurrentUpgradeStep = new ReactiveProperty<UpgradeStep>(UpgradeStep.One);
+
+	public void SetUpgradeStep(UpgradeStep step) {
+		CurrentUpgradeStep.Value = step;
+	}
+
 	[Inject]
 	private void Init() {
 
@@ -679,10 +685,11 @@ public class GameService : IInitializable {
 	public bool BuyProductionStack(PlotManager plot) {
 
 		BigDouble price = plot.StackPrice.Value;
+		int stacks = plot.StackAmount.Value;
 
 		if (SpendFunds(price, CurrencyType.coin)) {
 
-			plot.AddToProduction(1);
+			plot.AddToProduction(stacks);
 
 			//Update lowest planted on buy if all plots are unlocked
 			if (UnlockedPlots.Count() == settings.PlotAmount) {
@@ -1076,6 +1083,12 @@ public class GameService : IInitializable {
 	public enum IncomeType {
 		IAP,
 		GIFT
+	}
+
+	public enum UpgradeStep {
+		One,
+		Ten,
+		Max
 	}
 
 }

@@ -1,0 +1,7 @@
+public enum AdPlacement {
+	sun,
+	cloud,
+	tractor,
+	payday,
+	welcome
+}

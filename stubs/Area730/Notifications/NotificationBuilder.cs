@@ -1,0 +1,22 @@
+// Device stand-in: builds a local notification.
+using System;
+
+namespace Area730.Notifications
+{
+    public class NotificationBuilder
+    {
+        readonly Notification notification;
+
+        public NotificationBuilder(int id, string title, string body)
+        {
+            notification = new Notification { Id = id, Title = title, Body = body };
+        }
+
+        public NotificationBuilder setSmallIcon(string icon) { notification.SmallIcon = icon; return this; }
+        public NotificationBuilder setLargeIcon(string icon) { notification.LargeIcon = icon; return this; }
+        public NotificationBuilder setTicker(string ticker) { notification.Ticker = ticker; return this; }
+        public NotificationBuilder setDelay(TimeSpan delay) { notification.Delay = delay; return this; }
+
+        public Notification build() { return notification; }
+    }
+}

@@ -1,0 +1,71 @@
+// Replacement of UniRx: ObservableWWW, requests through the engine's WWW as observables.
+using System;
+using System.Collections.Generic;
+using System.Reactive.Disposables;
+using UnityEngine;
+using Rx = System.Reactive.Linq.Observable;
+
+namespace UniRx
+{
+    public static class ObservableWWW
+    {
+        public static IObservable<WWW> GetWWW(string url, Dictionary<string, string> headers = null)
+        {
+            return Fetch(() => headers == null ? new WWW(url) : new WWW(url, null, headers));
+        }
+
+        public static IObservable<WWW> PostWWW(string url, byte[] postData, Dictionary<string, string> headers = null)
+        {
+            return Fetch(() => new WWW(url, postData, headers ?? new Dictionary<string, string>()));
+        }
+
+        /// <summary>
+        /// Starts the request at subscription and checks it then and at each frame: the finished
+        /// WWW, or a WWWErrorException when it has an error.
+        /// </summary>
+        static IObservable<WWW> Fetch(Func<WWW> request)
+        {
+            return Rx.Create<WWW>(observer =>
+            {
+                var www = request();
+                var polling = new SerialDisposable();
+                Func<bool> check = () =>
+                {
+                    if (!www.isDone) return false;
+                    polling.Dispose();
+                    if (!string.IsNullOrEmpty(www.error))
+                    {
+                        observer.OnError(new WWWErrorException(www));
+                    }
+                    else
+                    {
+                        observer.OnNext(www);
+                        observer.OnCompleted();
+                    }
+                    return true;
+                };
+                if (!check()) polling.Disposable = System.ObservableExtensions.Subscribe(Observable.EveryUpdate(), _ => check());
+                return polling;
+            });
+        }
+    }
+
+    public class WWWErrorException : Exception
+    {
+        public WWW WWW { get; private set; }
+        public string RawErrorMessage { get; private set; }
+        public string Text { get; private set; }
+
+        public WWWErrorException(WWW www) : base(www.error)
+        {
+            WWW = www;
+            RawErrorMessage = www.error;
+            Text = www.text;
+        }
+
+        public override string ToString()
+        {
+            return RawErrorMessage + " " + Text;
+        }
+    }
+}

@@ -1,0 +1,27 @@
+// Engine stand-in: sprite (a rectangle of a texture)
+namespace UnityEngine
+{
+	public class Sprite : Object
+	{
+		public Texture2D texture { get; private set; }
+		public Rect rect { get; private set; }
+		public Rect textureRect { get { return rect; } }
+		public Vector2 pivot { get; private set; }
+		public float pixelsPerUnit { get; private set; } = 100f;
+
+		public Sprite() { }
+
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+		{
+			return new Sprite
+			{
+				texture = texture,
+				rect = rect,
+				pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
+				pixelsPerUnit = pixelsPerUnit,
+				name = texture != null ? texture.name : ""
+			};
+		}
+	}
+}

@@ -1,0 +1,35 @@
+// Engine stand-in: the game clock
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float realtimeSinceStartup { get; private set; }
+		public static int frameCount { get; private set; }
+		public static float timeScale { get; set; } = 1f;
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
+		internal static float levelLoadTime;
+
+		internal static void Advance(float seconds, bool frame)
+		{
+			time += seconds * timeScale;
+			unscaledTime += seconds;
+			realtimeSinceStartup += seconds;
+			if (!frame) return;
+			frameCount++;
+			deltaTime = seconds * timeScale;
+			unscaledDeltaTime = seconds;
+		}
+
+		internal static void Reset()
+		{
+			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = levelLoadTime = 0f;
+			frameCount = 0;
+		}
+	}
+}
