@@ -372,8 +372,8 @@ public class PlotManager : MonoBehaviour {
 	/// </summary>
 	private BigDouble priceOfStacks(int stacks) {
 		double growth = Data.Economy.PriceGrowth;
-		BigDouble next = Data.Economy.BasePrice * BigDouble.Pow(new BigDouble(growth), State.ProductionAmount.Value - 1f);
-		return next * (BigDouble.Pow(new BigDouble(growth), stacks) - 1) / (growth - 1.0);
+		BigDouble next = Data.Economy.BasePrice * growthPow(State.ProductionAmount.Value - 1f);
+		return next * (growthPow(stacks) - 1) / (growth - 1.0);
 	}
 
 	/// <summary>
@@ -381,13 +381,22 @@ public class PlotManager : MonoBehaviour {
 	/// </summary>
 	private int affordableStacks(BigDouble money) {
 		double growth = Data.Economy.PriceGrowth;
-		BigDouble next = Data.Economy.BasePrice * BigDouble.Pow(new BigDouble(growth), State.ProductionAmount.Value - 1f);
+		BigDouble next = Data.Economy.BasePrice * growthPow(State.ProductionAmount.Value - 1f);
 		BigDouble ratio = money * (growth - 1.0) / next + 1;
 		int stacks = (int)Math.Min(100000.0, Math.Floor(log10(ratio) / Math.Log10(growth)));
 		if (stacks > 1 && priceOfStacks(stacks) > money) {
 			stacks--;
 		}
 		return Math.Max(1, stacks);
+	}
+
+	/// <summary>
+	/// PriceGrowth^power, kept as a power of ten so that many stacks do not overflow.
+	/// </summary>
+	private BigDouble growthPow(double power) {
+		double exponent = power * Math.Log10(Data.Economy.PriceGrowth);
+		double whole = Math.Floor(exponent);
+		return BigDouble.create(Math.Pow(10.0, exponent - whole), (long)whole);
 	}
 
 	private static double log10(BigDouble value) {

@@ -18,18 +18,10 @@ namespace UnityEngine
 
 		public AnimationCurve(params Keyframe[] keys) { m_keys = keys.OrderBy(k => k.time).ToArray(); }
 		public Keyframe[] keys { get { return (Keyframe[])m_keys.Clone(); } set { m_keys = value.OrderBy(k => k.time).ToArray(); } }
-		public int length { get { return m_keys.Length; } }
-		public Keyframe this[int index] { get { return m_keys[index]; } }
 
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-		}
-
-		public int AddKey(float time, float value)
-		{
-			m_keys = m_keys.Append(new Keyframe(time, value)).OrderBy(k => k.time).ToArray();
-			return Array.FindIndex(m_keys, k => k.time == time);
 		}
 
 		public float Evaluate(float time)

@@ -10,7 +10,6 @@ namespace UnityEngine
 		internal string stateName;
 		public float normalizedTime { get; internal set; }
 		public float length { get; internal set; }
-		public int shortNameHash { get { return Animator.StringToHash(stateName ?? ""); } }
 		public bool IsName(string name) { return stateName == name; }
 	}
 
@@ -28,7 +27,6 @@ namespace UnityEngine
 		/// <summary>The state last played.</summary>
 		public string playedState { get { return state; } }
 
-		public static int StringToHash(string name) { return name.GetHashCode(); }
 
 		public void SetTrigger(string name) { parameters[name] = true; }
 		public void ResetTrigger(string name) { parameters[name] = false; }

@@ -23,22 +23,15 @@ namespace UnityEngine
 				return path;
 			}
 		}
-		public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
-		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
 		public static NetworkReachability internetReachability { get { return Engine.InternetReachability; } }
 		public static string version { get { return Engine.Version; } }
 		public static string bundleIdentifier { get { return Engine.BundleIdentifier; } }
 		public static string identifier { get { return Engine.BundleIdentifier; } }
 		public static RuntimePlatform platform { get { return Engine.Platform; } }
 		public static SystemLanguage systemLanguage { get { return Engine.SystemLanguage; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static bool genuine { get { return true; } }
 		public static bool genuineCheckAvailable { get { return false; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string loadedLevelName { get; internal set; } = "";
 
 		public static void OpenURL(string url)
 		{

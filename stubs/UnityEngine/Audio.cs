@@ -4,13 +4,12 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public int samples { get; private set; }
-		public int channels { get; private set; } = 1;
 		public int frequency { get; private set; } = 44100;
 		public float length { get { return frequency == 0 ? 0f : (float)samples / frequency; } }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
 		}
 	}
 
@@ -20,8 +19,6 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
-		public bool playOnAwake = true;
 		[System.NonSerialized] bool playing;
 		[System.NonSerialized] float startedAt;
 
@@ -34,12 +31,10 @@ namespace UnityEngine
 				return Time.unscaledTime - startedAt < clip.length / Mathf.Max(0.01f, Mathf.Abs(pitch));
 			}
 		}
-		public float time { get { return playing && clip != null ? (Time.unscaledTime - startedAt) * pitch % Mathf.Max(clip.length, 0.0001f) : 0f; } }
 
 		public void Play() { playing = true; startedAt = Time.unscaledTime; }
 		public void Stop() { playing = false; }
 		public void Pause() { playing = false; }
-		public void UnPause() { playing = true; }
 		public void PlayOneShot(AudioClip shot) { PlayOneShot(shot, 1f); }
 		/// <summary>No sound device here: the shot is not heard.</summary>
 		public void PlayOneShot(AudioClip shot, float volumeScale) { }

@@ -54,7 +54,6 @@ namespace UnityEngine
 		{
 			Placeholders.Fill(SceneObjects().ToList());
 			live = true;
-			Time.levelLoadTime = Time.time;
 			var wake = SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
 			foreach (var mb in Ordered(wake)) Wake(mb);
 		}

@@ -199,7 +199,6 @@ namespace UnityEngine
 			if (LoadScene == null) Debug.LogError("No scene loader for level '" + name + "'");
 			else LoadScene(name);
 			if (!live) StartScene();
-			Application.loadedLevelName = name;
 			op.progress = 1f;
 			op.isDone = true;
 		}

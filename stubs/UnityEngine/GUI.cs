@@ -2,14 +2,11 @@
 namespace UnityEngine
 {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
 	public class GUIStyle
 	{
 		public TextAnchor alignment;
 		public int fontSize;
-		public FontStyle fontStyle;
-		public bool wordWrap;
 	}
 
 	public class GUISkin : ScriptableObject
@@ -22,10 +19,7 @@ namespace UnityEngine
 		public static GUISkin skin { get; set; } = new GUISkin();
 		public static Color backgroundColor { get; set; } = Color.white;
 		public static Color contentColor { get; set; } = Color.white;
-		public static Color color { get; set; } = Color.white;
 
 		public static void Box(Rect position, string text) { }
-		public static void Label(Rect position, string text) { }
-		public static bool Button(Rect position, string text) { return false; }
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		[System.NonSerialized] bool playing;
 		public bool isPlaying { get { return playing; } }
-		public bool isStopped { get { return !playing; } }
 		public int particleCount { get; private set; }
 
 		public void Play() { Play(true); }
@@ -18,8 +17,6 @@ namespace UnityEngine
 			if (withChildren) foreach (var ps in GetComponentsInChildren<ParticleSystem>()) if (ps != this) ps.Play(false);
 		}
 		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
-		public void Clear() { particleCount = 0; }
 		public void Emit(int count) { particleCount += count; }
 	}
 }

@@ -16,22 +16,9 @@ namespace UnityEngine
 			double h = degrees * Math.PI / 360.0, s = Math.Sin(h);
 			return new Quaternion((float)(axis.x * s), (float)(axis.y * s), (float)(axis.z * s), (float)Math.Cos(h));
 		}
-		public static Quaternion AngleAxis(float angle, Vector3 axis) { return Axis(axis.normalized, angle); }
 		public static Quaternion Euler(float x, float y, float z) { return Axis(Vector3.up, y) * Axis(Vector3.right, x) * Axis(Vector3.forward, z); }
 		public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
 
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				double sx = Math.Max(-1, Math.Min(1, 2 * (w * x - y * z)));
-				double ex = Math.Asin(sx);
-				double ey = Math.Atan2(2 * (w * y + x * z), 1 - 2 * (x * x + y * y));
-				double ez = Math.Atan2(2 * (w * z + x * y), 1 - 2 * (x * x + z * z));
-				return new Vector3(Deg(ex), Deg(ey), Deg(ez));
-			}
-		}
-		static float Deg(double r) { var d = (float)(r * 180.0 / Math.PI) % 360f; return d < 0 ? d + 360f : d; }
 
 		public static Quaternion Inverse(Quaternion q)
 		{
@@ -39,28 +26,6 @@ namespace UnityEngine
 			return n == 0 ? identity : new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
 		}
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return (float)(Math.Acos(d) * 2.0 * 180.0 / Math.PI);
-		}
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return Slerp(a, b, t); }
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float d = Dot(a, b);
-			if (d < 0) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); d = -d; }
-			double wa = 1 - t, wb = t;
-			if (d < 0.9995f)
-			{
-				double th = Math.Acos(d), s = Math.Sin(th);
-				wa = Math.Sin((1 - t) * th) / s;
-				wb = Math.Sin(t * th) / s;
-			}
-			var q = new Quaternion((float)(wa * a.x + wb * b.x), (float)(wa * a.y + wb * b.y), (float)(wa * a.z + wb * b.z), (float)(wa * a.w + wb * b.w));
-			float n = (float)Math.Sqrt(Dot(q, q));
-			return new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
-		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)
 		{

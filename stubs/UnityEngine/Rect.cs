@@ -16,11 +16,7 @@ namespace UnityEngine
 		public float yMax { get { return y + height; } }
 		public Vector2 position { get { return new Vector2(x, y); } }
 		public Vector2 size { get { return new Vector2(width, height); } }
-		public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
-		public Vector2 min { get { return position; } }
-		public Vector2 max { get { return new Vector2(xMax, yMax); } }
 		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
-		public bool Contains(Vector3 p) { return Contains(new Vector2(p.x, p.y)); }
 		public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
 	}
 }

@@ -25,7 +25,5 @@ namespace UnityEngine
 		public static string deviceModel { get { return "Host " + RuntimeInformation.OSArchitecture; } }
 		public static string deviceName { get { return Environment.MachineName; } }
 		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
-		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 }

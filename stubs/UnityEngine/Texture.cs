@@ -5,25 +5,10 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
-
 	public class Texture : Object
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
-	}
-
-	public class RenderTexture : Texture
-	{
-		[NonSerialized] internal Camera renderedBy;
-		public static RenderTexture active { get; set; }
-		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
-		public bool Create() { return true; }
-		public void Release() { }
 	}
 
 	public class Texture2D : Texture
@@ -32,7 +17,6 @@ namespace UnityEngine
 		byte[] encoded;
 
 		public Texture2D(int width, int height) { Resize(width, height); }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 
 		void Resize(int w, int h) { width = w; height = h; pixels = new Color32[w * h]; encoded = null; }
 
@@ -51,8 +35,7 @@ namespace UnityEngine
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) { pixels[y * width + x] = c; encoded = null; } }
 		public Color[] GetPixels() { return Array.ConvertAll(pixels, p => (Color)p); }
 		public void SetPixels(Color[] colors) { for (int i = 0; i < Math.Min(colors.Length, pixels.Length); i++) pixels[i] = colors[i]; encoded = null; }
-		public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-		public void SetPixels32(Color32[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); encoded = null; }
+		/// <summary>Nothing is rendered here: the pixels stay as they are.</summary>
 		public void ReadPixels(Rect source, int destX, int destY) { encoded = null; }
 		public void Apply() { }
 

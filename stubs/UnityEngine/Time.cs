@@ -10,10 +10,6 @@ namespace UnityEngine
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-		internal static float levelLoadTime;
 
 		internal static void Advance(float seconds, bool frame)
 		{
@@ -28,7 +24,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = levelLoadTime = 0f;
+			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
 			frameCount = 0;
 		}
 	}

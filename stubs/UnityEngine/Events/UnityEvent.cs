@@ -7,7 +7,6 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	[Serializable]
 	public abstract class UnityEventBase
@@ -15,7 +14,6 @@ namespace UnityEngine.Events
 		internal List<Delegate> calls = new List<Delegate>();
 
 		public void RemoveAllListeners() { calls.Clear(); }
-		public int GetPersistentEventCount() { return 0; }
 		protected void Add(Delegate d) { calls.Add(d); }
 		protected void Remove(Delegate d) { calls.Remove(d); }
 
@@ -46,13 +44,5 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call) { Add(call); }
 		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> d in calls.ToList()) d(arg0); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-		public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> d in calls.ToList()) d(arg0, arg1); }
 	}
 }
