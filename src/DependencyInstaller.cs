@@ -87,6 +87,7 @@ public class DependencyInstaller : AbstractDependencyInstaller
 		bindSingle<SessionService>();
 		bindSingle<AppsFlyerRunner>();
 		bindSingle<XPromoService>();
+		bindSingle<TouchDetector>();
     }
     
     private void bindPlayerData(PlayerData player)

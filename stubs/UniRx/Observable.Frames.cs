@@ -124,10 +124,5 @@ namespace UniRx
         {
             return Rx.TakeUntil(source, Triggers.ObservableTriggerExtensions.OnDestroyAsObservable(target));
         }
-
-        public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, GameObject target)
-        {
-            return Rx.TakeUntil(source, Triggers.ObservableTriggerExtensions.OnDestroyAsObservable(target));
-        }
     }
 }

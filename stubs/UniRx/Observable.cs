@@ -20,7 +20,6 @@ namespace UniRx
         public static IObservable<long> Timer(TimeSpan dueTime) { return Rx.Timer(dueTime, Scheduler.MainThread); }
         public static IObservable<long> Interval(TimeSpan period) { return Rx.Interval(period, Scheduler.MainThread); }
         public static IObservable<T> Merge<T>(params IObservable<T>[] sources) { return Rx.Merge(sources); }
-        public static IObservable<T> Concat<T>(params IObservable<T>[] sources) { return Rx.Concat(sources); }
         public static IObservable<T> ToObservable<T>(this IEnumerable<T> source) { return Rx.ToObservable(source); }
 
         // operators
@@ -28,11 +27,9 @@ namespace UniRx
         public static IObservable<TResult> Select<T, TResult>(this IObservable<T> source, Func<T, TResult> selector) { return Rx.Select(source, selector); }
         public static IObservable<T> Where<T>(this IObservable<T> source, Func<T, bool> predicate) { return Rx.Where(source, predicate); }
         public static IObservable<TResult> SelectMany<T, TResult>(this IObservable<T> source, Func<T, IObservable<TResult>> selector) { return Rx.SelectMany(source, selector); }
-        public static IObservable<TResult> SelectMany<T, TCollection, TResult>(this IObservable<T> source, Func<T, IObservable<TCollection>> collectionSelector, Func<T, TCollection, TResult> resultSelector) { return Rx.SelectMany(source, collectionSelector, resultSelector); }
         public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext) { return Rx.Do(source, onNext); }
         public static IObservable<T> Skip<T>(this IObservable<T> source, int count) { return Rx.Skip(source, count); }
         public static IObservable<T> Take<T>(this IObservable<T> source, int count) { return Rx.Take(source, count); }
-        public static IObservable<T> TakeWhile<T>(this IObservable<T> source, Func<T, bool> predicate) { return Rx.TakeWhile(source, predicate); }
         public static IObservable<T> TakeUntil<T, TOther>(this IObservable<T> source, IObservable<TOther> other) { return Rx.TakeUntil(source, other); }
         public static IObservable<T> DistinctUntilChanged<T>(this IObservable<T> source) { return Rx.DistinctUntilChanged(source); }
         public static IObservable<T> StartWith<T>(this IObservable<T> source, params T[] values) { return Rx.StartWith(source, values); }
@@ -60,18 +57,13 @@ namespace UniRx
             return Rx.Catch(source, (TException e) => { errorAction(e); return Rx.Empty<T>(); });
         }
 
-        public static IObservable<T> CatchIgnore<T>(this IObservable<T> source)
-        {
-            return Rx.Catch(source, Rx.Empty<T>());
-        }
-
         public static ReactiveProperty<T> ToReactiveProperty<T>(this IObservable<T> source) { return new ReactiveProperty<T>(source); }
         public static ReadOnlyReactiveProperty<T> ToReadOnlyReactiveProperty<T>(this IObservable<T> source) { return new ReadOnlyReactiveProperty<T>(source); }
     }
 
     /// <summary>
-    /// Subscribe with delegates, for files that import UniRx but not System. Each overload carries
-    /// an unused optional last parameter, so that where a file imports System too, System.Reactive's
+    /// Subscribe with a delegate, for files that import UniRx but not System. It carries an unused
+    /// optional last parameter, so that where a file imports System too, System.Reactive's
     /// System.ObservableExtensions.Subscribe (same behaviour) is the better match instead of an
     /// ambiguous one.
     /// </summary>
@@ -79,29 +71,9 @@ namespace UniRx
     {
         public struct SystemFirst { }
 
-        public static IDisposable Subscribe<T>(this IObservable<T> source, SystemFirst _ = default(SystemFirst))
-        {
-            return System.ObservableExtensions.Subscribe(source);
-        }
-
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, SystemFirst _ = default(SystemFirst))
         {
             return System.ObservableExtensions.Subscribe(source, onNext);
-        }
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, SystemFirst _ = default(SystemFirst))
-        {
-            return System.ObservableExtensions.Subscribe(source, onNext, onError);
-        }
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted, SystemFirst _ = default(SystemFirst))
-        {
-            return System.ObservableExtensions.Subscribe(source, onNext, onCompleted);
-        }
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted, SystemFirst _ = default(SystemFirst))
-        {
-            return System.ObservableExtensions.Subscribe(source, onNext, onError, onCompleted);
         }
     }
 }

@@ -9,14 +9,14 @@ namespace UniRx
 {
     public static class ObservableWWW
     {
-        public static IObservable<WWW> GetWWW(string url, Dictionary<string, string> headers = null)
+        public static IObservable<WWW> GetWWW(string url)
         {
-            return Fetch(() => headers == null ? new WWW(url) : new WWW(url, null, headers));
+            return Fetch(() => new WWW(url));
         }
 
-        public static IObservable<WWW> PostWWW(string url, byte[] postData, Dictionary<string, string> headers = null)
+        public static IObservable<WWW> PostWWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            return Fetch(() => new WWW(url, postData, headers ?? new Dictionary<string, string>()));
+            return Fetch(() => new WWW(url, postData, headers));
         }
 
         /// <summary>
@@ -50,22 +50,14 @@ namespace UniRx
         }
     }
 
+    /// <summary>A request that finished with an error; WWW holds it (its error and any response).</summary>
     public class WWWErrorException : Exception
     {
         public WWW WWW { get; private set; }
-        public string RawErrorMessage { get; private set; }
-        public string Text { get; private set; }
 
         public WWWErrorException(WWW www) : base(www.error)
         {
             WWW = www;
-            RawErrorMessage = www.error;
-            Text = www.text;
-        }
-
-        public override string ToString()
-        {
-            return RawErrorMessage + " " + Text;
         }
     }
 }

@@ -9,8 +9,6 @@ namespace UnityEngine
 		public RenderMode renderMode;
 		public Camera worldCamera;
 		public int sortingOrder;
-		public bool overrideSorting;
-		public float scaleFactor = 1f;
 	}
 
 	public class CanvasGroup : Behaviour
@@ -18,7 +16,6 @@ namespace UnityEngine
 		public float alpha = 1f;
 		public bool interactable = true;
 		public bool blocksRaycasts = true;
-		public bool ignoreParentGroups;
 	}
 
 	public interface ICanvasRaycastFilter

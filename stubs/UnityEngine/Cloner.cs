@@ -37,7 +37,6 @@ namespace UnityEngine
 			dst.suspended = true;
 			dst.activeFlag = src.activeFlag;
 			dst.tag = src.tag;
-			dst.layer = src.layer;
 			map[src] = dst;
 			foreach (var c in src.components)
 			{

@@ -120,6 +120,7 @@ namespace UnityEngine
 			QuitRequested = false;
 			Time.timeScale = 1f;
 			AudioListener.pause = false;
+			Social.Reset();
 		}
 
 		internal static void RaiseInstantiated(GameObject clone) { Instantiated?.Invoke(clone); }

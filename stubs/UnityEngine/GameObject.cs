@@ -26,8 +26,6 @@ namespace UnityEngine
 		public Transform transform { get { return (Transform)components[0]; } }
 		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public bool activeSelf { get { return activeFlag; } }
 		public bool activeInHierarchy
@@ -138,13 +136,6 @@ namespace UnityEngine
 				if (hit != null) return hit;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 		}
 
 		public void SendMessage(string methodName, object value = null)

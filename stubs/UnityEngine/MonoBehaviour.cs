@@ -17,10 +17,6 @@ namespace UnityEngine
 			}
 			return Engine.RunCoroutine(routine, this);
 		}
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return StartCoroutine((IEnumerator)Engine.CallByName(this, methodName, null));
-		}
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(c => c == routine); }
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(c => c.owner == this && c.root == routine); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(c => c.owner == this); }
@@ -31,7 +27,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName) { Engine.CancelInvokes(this, methodName); }
 		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
 
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class ScriptableObject : Object

@@ -9,15 +9,6 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWWForm
-	{
-		readonly List<string> fields = new List<string>();
-		public void AddField(string fieldName, string value) { fields.Add(Uri.EscapeDataString(fieldName) + "=" + Uri.EscapeDataString(value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", fields)); } }
-		public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
-	}
-
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
@@ -33,7 +24,6 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, byte[] postData) : this(url, postData, null) { }
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -73,7 +63,7 @@ namespace UnityEngine
 		public bool isDone { get { return done; } }
 		public float progress { get { return done ? 1f : 0f; } }
 		public string error { get { return done ? err : null; } }
-		public byte[] bytes { get { return done ? data : new byte[0]; } }
+		public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public Dictionary<string, string> responseHeaders { get { return done ? new Dictionary<string, string>(received) : new Dictionary<string, string>(); } }
 		public Texture2D texture
@@ -88,8 +78,6 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return !done; } }
 		public void Dispose() { }
 
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
 
 		internal static bool WaitAll(int timeoutMs)
 		{

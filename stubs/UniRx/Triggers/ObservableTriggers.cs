@@ -116,28 +116,16 @@ namespace UniRx.Triggers
             return trigger != null ? trigger : gameObject.AddComponent<T>();
         }
 
-        public static IObservable<Unit> OnDestroyAsObservable(this GameObject gameObject)
-        {
-            if (gameObject == null) return Rx.Return(Unit.Default);
-            return GetOrAdd<ObservableDestroyTrigger>(gameObject).OnDestroyAsObservable();
-        }
-
         public static IObservable<Unit> OnDestroyAsObservable(this Component component)
         {
             if (component == null || component.gameObject == null) return Rx.Return(Unit.Default);
-            return OnDestroyAsObservable(component.gameObject);
+            return GetOrAdd<ObservableDestroyTrigger>(component.gameObject).OnDestroyAsObservable();
         }
 
         public static IObservable<Unit> OnDisableAsObservable(this GameObject gameObject)
         {
             if (gameObject == null) return Rx.Empty<Unit>();
             return GetOrAdd<ObservableDisableTrigger>(gameObject).OnDisableAsObservable();
-        }
-
-        public static IObservable<Unit> OnDisableAsObservable(this Component component)
-        {
-            if (component == null || component.gameObject == null) return Rx.Empty<Unit>();
-            return OnDisableAsObservable(component.gameObject);
         }
 
         /// <summary>The pointer presses the engine's event system sends to the component's object.</summary>

@@ -8,12 +8,7 @@ namespace UnityEngine.UI
 	public class InputField : Selectable
 	{
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
-		[Serializable] public class SubmitEvent : UnityEvent<string> { }
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
-		public SubmitEvent onEndEdit = new SubmitEvent();
-		public Text textComponent;
-		public Graphic placeholder;
-		public int characterLimit;
 		[SerializeField] string m_Text = "";
 
 		public string text
@@ -22,16 +17,11 @@ namespace UnityEngine.UI
 			set
 			{
 				var v = value ?? "";
-				if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
 				if (v == m_Text) return;
 				m_Text = v;
-				if (textComponent != null) textComponent.text = v;
 				onValueChanged.Invoke(v);
 			}
 		}
-		public bool isFocused { get; private set; }
-		public void ActivateInputField() { isFocused = true; }
-		public void DeactivateInputField() { if (isFocused) { isFocused = false; onEndEdit.Invoke(m_Text); } }
 	}
 
 	public class Dropdown : Selectable
@@ -40,11 +30,8 @@ namespace UnityEngine.UI
 		public class OptionData
 		{
 			public string text;
-			public Sprite image;
 			public OptionData() { }
 			public OptionData(string text) { this.text = text; }
-			public OptionData(Sprite image) { this.image = image; }
-			public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
 		}
 		[Serializable] public class DropdownEvent : UnityEvent<int> { }
 
@@ -88,7 +75,6 @@ namespace UnityEngine.UI
 			if (m_CaptionText != null) m_CaptionText.text = m_Value < options.Count ? options[m_Value].text ?? "" : "";
 		}
 		public void AddOptions(List<string> texts) { foreach (var t in texts) options.Add(new OptionData(t)); RefreshShownValue(); }
-		public void AddOptions(List<OptionData> items) { options.AddRange(items); RefreshShownValue(); }
 		public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
 	}
 }

@@ -1,7 +1,5 @@
-// Engine stand-in: UI controls (Selectable, Button, Toggle, ToggleGroup, Slider)
+// Engine stand-in: UI controls (Selectable, Button, Toggle, Slider)
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -9,10 +7,8 @@ namespace UnityEngine.UI
 	public class Selectable : MonoBehaviour
 	{
 		[SerializeField] bool m_Interactable = true;
-		public Graphic targetGraphic;
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-		public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
 		/// <summary>Interactable, and no CanvasGroup above forbids it.</summary>
 		public virtual bool IsInteractable()
 		{
@@ -21,11 +17,9 @@ namespace UnityEngine.UI
 			{
 				var g = t.GetComponent<CanvasGroup>();
 				if (g != null && g.enabled && !g.interactable) return false;
-				if (g != null && g.ignoreParentGroups) break;
 			}
 			return true;
 		}
-		public virtual void Select() { }
 	}
 
 	public class Button : Selectable, EventSystems.IPointerClickHandler
@@ -45,41 +39,18 @@ namespace UnityEngine.UI
 	{
 		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 		public ToggleEvent onValueChanged = new ToggleEvent();
-		[SerializeField] ToggleGroup m_Group;
 		[SerializeField] bool m_IsOn = true;
-		public Graphic graphic;
 
-		public ToggleGroup group
-		{
-			get { return m_Group; }
-			set { m_Group = value; if (value != null && m_IsOn) value.NotifyToggleOn(this); }
-		}
-		internal void SwitchOff() { if (!m_IsOn) return; m_IsOn = false; onValueChanged.Invoke(false); }
 		public bool isOn
 		{
 			get { return m_IsOn; }
 			set
 			{
 				if (m_IsOn == value) return;
-				if (!value && m_Group != null && !m_Group.allowSwitchOff && m_Group.ActiveToggles().Count() == 1) return;
 				m_IsOn = value;
-				if (value && m_Group != null) m_Group.NotifyToggleOn(this);
 				onValueChanged.Invoke(value);
 			}
 		}
-	}
-
-	public class ToggleGroup : MonoBehaviour
-	{
-		public bool allowSwitchOff;
-		internal void NotifyToggleOn(Toggle on)
-		{
-			foreach (var t in Toggles().Where(t => t != on && t.isOn).ToList()) { t.SwitchOff(); }
-		}
-		IEnumerable<Toggle> Toggles() { return Object.FindObjectsOfType<Toggle>().Where(t => t.group == this); }
-		public IEnumerable<Toggle> ActiveToggles() { return Toggles().Where(t => t.isOn); }
-		public bool AnyTogglesOn() { return ActiveToggles().Any(); }
-		public void SetAllTogglesOff() { foreach (var t in ActiveToggles().ToList()) t.SwitchOff(); }
 	}
 
 	public class Slider : Selectable
@@ -102,11 +73,6 @@ namespace UnityEngine.UI
 				m_Value = v;
 				onValueChanged.Invoke(v);
 			}
-		}
-		public float normalizedValue
-		{
-			get { return maxValue == minValue ? 0f : Mathf.InverseLerp(minValue, maxValue, m_Value); }
-			set { this.value = Mathf.Lerp(minValue, maxValue, value); }
 		}
 	}
 }
