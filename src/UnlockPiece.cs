@@ -18,7 +18,7 @@ public class UnlockPiece
             {"Ingredient", IngredientName},
             {"Position", Position.ToString()},
             {"Level", PreviousLevel.ToString()},
-            {"Platinum_Level", PreviousPlatinumLevel.ToString()},
+            {"Previous_Platinum_Level", PreviousPlatinumLevel.ToString()},
             {"Seasonal_Gift", FromSeasonalGift.ToString()},
         };
     }
