@@ -30,7 +30,7 @@ public static class Host
 		switch (words[0])
 		{
 			case "tap":
-				if (words.Length < 3) Console.WriteLine("usage: tap <object path> <Component>.<Method> [argument]");
+				if (words.Length < 3 || !words[2].Contains('.')) Console.WriteLine("usage: tap <object path> <Component>.<Method> [argument]");
 				else Tap(words[1], words[2], words.Length > 3 ? words[3] : null);
 				break;
 			case "wait": Wait(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
@@ -55,8 +55,9 @@ public static class Host
 	/// <summary>Game time passes: frames run, or while paused only the clock moves.</summary>
 	public static void Wait(float seconds)
 	{
-		if (Paused) { Engine.AdvanceClock(seconds); return; }
-		for (int i = (int)Math.Round(seconds / FrameSeconds); i > 0; i--) Engine.Frame(FrameSeconds);
+		if (Paused) { Engine.WaitForRequests(); Engine.AdvanceClock(seconds); return; }
+		// Each frame comes once the network requests in flight have answered, so what arrives does not race the clock.
+		for (int i = (int)Math.Round(seconds / FrameSeconds); i > 0; i--) { Engine.WaitForRequests(); Engine.Frame(FrameSeconds); }
 	}
 
 	/// <summary>Every active Text and InputField with its object path: what the player sees.</summary>

@@ -15,7 +15,7 @@ public class OneAtATimeButton : MonoBehaviour {
     public Button.ButtonClickedEvent OnClick = new Button.ButtonClickedEvent();
 
     public void Awake() {
-        var isPressed = GetComponent<Button>().OnClickAsObservable().Select(_ => pressed).TakeUntilDestroy(this).ToReadOnlyReactiveProperty();
+        var isPressed = GetComponent<Button>().OnClickAsObservable().Select(_ => pressed).TakeUntilDestroy(this).Share();
         isPressed.Where(p => !p).Subscribe(_ => invoke());
         isPressed.Where(p => p).Subscribe(_ => {
             Debuggable.debug(this, "Skip the press on " + gameObject.name);

@@ -39,7 +39,7 @@ public class WelcomeBackManager : MonoBehaviour {
         this.DailyAdReady = this.Ads.AdReady.CombineLatest(this.AdCaps.placementEnabledByCapping(AdPlacement.welcome), (l, r) => l && r).ToReactiveProperty<bool>();
         // Sums accumulatedProfit over all plots. CombineLatest emits only after every plot's
         // source has emitted once.
-        this.m_notCollected = game.PlotManagers().Select(pm => pm.accumulatedProfit).CombineLatest().Select(vals => vals.Aggregate(new BigDouble(0), (a, b) => a + b)).ToReactiveProperty();
+        this.m_notCollected = game.UnlockedPlots.ObserveCountChanged(true).Select(_ => game.PlotManagers().Select(pm => pm.accumulatedProfit).CombineLatest()).Switch().Select(vals => vals.Aggregate(new BigDouble(0), (a, b) => a + b)).ToReactiveProperty();
         this.m_profitRollValue = new ReactiveProperty<BigDouble>((BigDouble)0);
 
         // The text shows m_notCollected while the roll value is <= 0, and the rolling value

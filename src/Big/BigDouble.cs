@@ -62,7 +62,9 @@ namespace Big
         {
             if (exponent > 308) return numerator > 0 ? double.PositiveInfinity : double.NegativeInfinity;
             if (exponent < -330) return 0;
-            return numerator * Math.Pow(10, exponent);
+            if (!double.IsFinite(numerator)) return numerator;
+            // Read back as decimal digits: scaling the rounded numerator can land a hair off (131069 read 131068.99999999999).
+            return double.Parse(numerator.ToString("R", CultureInfo.InvariantCulture) + "E" + exponent, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -86,6 +88,8 @@ namespace Big
             }
             long diff = a.exponent - b.exponent;
             if (diff > PrecisionDigits) return a;
+            // Inside double's range the sum is taken on the plain values, so whole coins add up exactly (14 + 2 gives 16, not 15.999999999999998).
+            if (a.exponent < 300 && b.exponent > -300) return new BigDouble(a.ToDouble() + b.ToDouble());
             return new BigDouble(a.numerator + b.numerator / Math.Pow(10, diff), a.exponent);
         }
 

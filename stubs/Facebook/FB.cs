@@ -104,14 +104,18 @@ namespace Facebook.Unity
             Later(() => { if (callback != null) callback((T)(IResult)result); });
         }
 
+        // Answers still pending when the device starts afresh (StandInGraph.Reset) never arrive.
+        internal static int Generation;
+
         // Like the SDK, answers arrive later on the main thread: here at the start of the next frame.
         static void Later(Action action)
         {
             Action handler = null;
+            int generation = Generation;
             handler = () =>
             {
                 Engine.FrameStarted -= handler;
-                action();
+                if (generation == Generation) action();
             };
             Engine.FrameStarted += handler;
         }

@@ -18,6 +18,7 @@ namespace Facebook.Unity
         // Reads the seed again and logs out: the state of a device that never signed in.
         public static void Reset()
         {
+            if (user != null) FB.Generation++;
             string folder = Path.Combine(AppContext.BaseDirectory, "Facebook");
             var seed = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(folder, "graph-seed.json")));
             user = (Dictionary<string, object>)seed["user"];

@@ -49,6 +49,8 @@ namespace UniRx
         public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime) { return Rx.Delay(source, dueTime, Scheduler.MainThread); }
         public static IObservable<T> Timeout<T>(this IObservable<T> source, TimeSpan dueTime) { return Rx.Timeout(source, dueTime, Scheduler.MainThread); }
         public static IObservable<T> AsObservable<T>(this IObservable<T> source) { return Rx.AsObservable(source); }
+        /// <summary>One subscription to the source shared by every subscriber.</summary>
+        public static IObservable<T> Share<T>(this IObservable<T> source) { return Rx.RefCount(Rx.Publish(source)); }
         public static IObservable<T> Catch<T, TException>(this IObservable<T> source, Func<TException, IObservable<T>> handler) where TException : Exception { return Rx.Catch(source, handler); }
 
         /// <summary>Completes instead of failing; errors of other types still fail.</summary>

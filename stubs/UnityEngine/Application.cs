@@ -29,7 +29,7 @@ namespace UnityEngine
 		public static string identifier { get { return Engine.BundleIdentifier; } }
 		public static RuntimePlatform platform { get { return Engine.Platform; } }
 		public static SystemLanguage systemLanguage { get { return Engine.SystemLanguage; } }
-		public static bool genuine { get { return true; } }
+		public static bool genuine { get { return false; } }
 		public static bool genuineCheckAvailable { get { return false; } }
 		public static int targetFrameRate { get; set; } = -1;
 

@@ -1,0 +1,320 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Big;
+using UniRx.Triggers;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class UiTests : GameTest
+{
+	const string Debug = "menus/debugMenu";
+
+	void Menu(params string[] taps)
+	{
+		Run("tap HUD UIManager.OpenDebugMenu");
+		Run(taps.Select(t => "tap " + Debug + " DebugMenuManager." + t).ToArray());
+	}
+
+	[Fact]
+	public void DebugMenuChangesTheFigures()
+	{
+		Start();
+		Menu("debugAddGems", "debugAddSeeds", "debugAddSeeds", "debugAddBoxes", "UnlockAll", "LevelPlots", "toggleSkipGachaSequence", "toggleAlwaysGiveUnique", "toggleFPS");
+		Assert.Equal(150, Player.Gems.Value.ToInt());
+		Assert.Equal(30, Player.PrestigePoints.Value.ToInt());
+		Assert.Equal(50, Player.UnopenedNormalGachaBoxes.Value);
+		Assert.False(Player.FarmState["Carrots"].Locked.Value);
+		Assert.Equal(CardLevel.Silver, Player.CardDatas.First(c => c.IngredientName == "Carrots").CardLevels.Value);
+		Assert.True(Game.settings.SkipGachaBoxSequence && Find<DebugMenuManager>().SkipGachaSequenceToggle.isOn);
+		Assert.True(Game.settings.GachaAlwaysFits && Find<DebugMenuManager>().AlwaysGiveUniqueToggle.isOn);
+		Assert.False(Find<FPSGraphC>().enabled);
+
+		Player.FarmState["Carrots"].Farmer.Value = true;
+		Player.Money.Value = 2;
+		Menu("debugAddMoney");
+		Assert.Equal(1782, Player.Money.Value.ToInt());
+		var crop = Player.FarmState["Carrots"].AccumulatedCrop.Value;
+		Menu("debugAdd30s");
+		var after30s = Player.FarmState["Carrots"].AccumulatedCrop.Value;
+		Menu("debugAdd2h");
+		var after2h = Player.FarmState["Carrots"].AccumulatedCrop.Value;
+		Menu("debugAdd1w");
+		Assert.True(crop < after30s && after30s < after2h && after2h < Player.FarmState["Carrots"].AccumulatedCrop.Value);
+
+		Menu("DBGAddFriendFarmer");
+		Assert.Equal("Ärde 1235", Player.FriendFarmers["1235"].Name);
+		Assert.Contains("1235", Player.FarmState["Carrots"].FriendFarmers);
+		Player.UnlockedAchievementIDs.Add("a1");
+		Menu("ResetAchis", "DBGLogout");
+		Assert.Empty(Player.UnlockedAchievementIDs);
+	}
+
+	[Fact]
+	public void DebugMenuLoadsSavesAndResetsThePlayer()
+	{
+		Start();
+		Player.Gems.Value = 5;
+		Menu("ManualLoad");
+		Assert.Contains("menus/debugMenu/ManualSaveText: {\"SaveFileVersion\":2,", Screen);
+		Assert.Contains("\"Gems\":\"5e0\"", Screen);
+
+		var field = Find<DebugMenuManager>().ManualSaveText;
+		field.text = field.text.Replace("\"Gems\":\"5e0\"", "\"Gems\":\"66e0\"");
+		Menu("ManualSave");
+		Run("wait 1");
+		Assert.Equal(66, Player.Gems.Value.ToInt());
+		Assert.Equal("66", TextAt("HUD/GemsText"));
+
+		Menu("ResetSave");
+		Run("wait 1");
+		Assert.Equal(0, Player.Gems.Value.ToInt());
+		Assert.Equal(1, Player.SessionNumber.Value);
+	}
+
+	[Fact]
+	public void CrossPromotionOpensThePopupTheStoreAndRotatesApps()
+	{
+		var acts = new List<string>();
+		using (XPromoPlugin.XPromoActions.Subscribe(a => acts.Add(a.Action + " " + a.App)))
+		{
+			Start();
+			var ui = Find<UIManager>();
+			Run("tap HUD/XPromoManager XPromoManager.DoCrossPromo");
+			Assert.True(ui.XpromoPopup.activeSelf);
+			Run("tap HUD/XPromoManager XPromoManager.GotoStoreForXPromoGame", "tap HUD/XPromoManager XPromoManager.GotoFBPage");
+			Assert.True(Host.Find("HUD/XPromoManager/BA").activeSelf);
+			Run("tap HUD/XPromoManager/BA XPromoButton.OnButton");
+			Assert.True(Host.Find("HUD/XpromoPopup/BA").activeSelf);
+			Assert.False(Host.Find("HUD/XPromoManager/BA").activeSelf);
+			Assert.True(Host.Find("HUD/XPromoManager/CA").activeSelf);
+			Run("tap HUD/XpromoPopup/BA/StoreButton XPromoStoreButton.OnButton", "wait 30");
+			Assert.True(Host.Find("HUD/XPromoManager/SA").activeSelf);
+
+			XPromoPlugin.InstalledApps.Add("BUILDAWAY");
+			try { Run("tap HUD/XPromoManager XPromoManager.DoCrossPromo"); }
+			finally { XPromoPlugin.InstalledApps.Clear(); }
+		}
+		Assert.Equal(new[] { "OpenStore BUILDAWAY", "OpenURL https://www.facebook.com/farmawaygame/", "OpenStore BA", "OpenApp BUILDAWAY" }, acts);
+	}
+
+	[Fact]
+	public void PlayerStatsFollowATapAndGifts()
+	{
+		Start();
+		Run("tap HUD UIManager.OpenPlayerStatsMenu", "wait 0.2");
+		Assert.Equal("0", TextAt("HUD/PlayerStatsMenu/lifetimeTaps"));
+		Assert.Equal("Seedling", TextAt("HUD/PlayerStatsMenu/playerTitle"));
+		Run("tap HUD UIManager.PlotSwiped Carrots", "wait 0.2");
+		Assert.Equal("1", TextAt("HUD/PlayerStatsMenu/lifetimeTaps"));
+
+		Run("tap Facebook FacebookManager.LoginFromFarmersDialog", "wait 2", "tap HUD/GiftingManager GiftingManager.OpenAllGifts", "wait 3");
+		Assert.Equal(2, Player.LifeTimeGiftsOpened);
+		Assert.Equal("2", TextAt("HUD/PlayerStatsMenu/giftsOpened"));
+	}
+
+	[Fact]
+	public void AStrongPressOpensTheUpgradeMenuAndLiftingEveryTouchClosesIt()
+	{
+		Start();
+		var menu = Find<UIManager>().UpgradeMenu;
+		Run("tap HUD UIManager.CloseUpgradeMenu");
+		var touches = InputManager.instance.touches;
+		try
+		{
+			touches.Add(new NativeTouch(0.5f, 1f));
+			Run("wait 0.2");
+			Assert.False(menu.activeSelf);   // a light press
+			touches.Add(new NativeTouch(0.8f, 1f));
+			Run("wait 0.2");
+			Assert.True(menu.activeSelf);
+			touches.RemoveAt(1);
+			Run("wait 0.2");
+			Assert.True(menu.activeSelf);    // one touch still down
+			touches.Clear();
+			Run("wait 0.2");
+			Assert.False(menu.activeSelf);
+		}
+		finally { touches.Clear(); }
+	}
+
+	[Fact]
+	public void AchievementsButtonSignsInAndShowsThemAndDebugResets()
+	{
+		Start();
+		Run("tap HUD UIManager.OpenImprovementOffice",
+			"tap HUD/ImprovementOffice/GoogleAchievementsButton Button.OnPointerClick");
+		Assert.Equal(1, Social.achievementsUIShown);
+		Assert.True(Player.AchievementServicePermissionState);
+		Assert.Equal(Application.version, Player.AchievementPermissionAskedVersion);
+		Run("tap HUD/ImprovementOffice/GoogleAchievementsButton Button.OnPointerClick");
+		Assert.Equal(2, Social.achievementsUIShown);
+
+		Player.UnlockedAchievementIDs.Add("a1");
+		Menu("ResetAchis");
+		Assert.Empty(Player.UnlockedAchievementIDs);
+	}
+
+	[Fact]
+	public void MenuHelpersBackKeyTabsOneAtATimeAndBanners()
+	{
+		Start();
+		var ui = Find<UIManager>();
+		Run("tap HUD UIManager.OpenSettingsMenu", "tap HUD UIManager.OpenMoleMenu", "key Escape");
+		Assert.False(ui.MoleMenu.activeSelf);
+		Assert.True(ui.SettingsMenu.activeSelf);
+
+		Run("tap HUD UIManager.OpenMoleMenu", "tap HUD/MoleMenu TabSwitcher.ActivateTab HUD/MoleMenu/MoleSendTab");
+		Assert.True(ui.MoleSendTab.activeSelf);
+		Assert.False(ui.MoleInboxTab.activeSelf);
+
+		int clicks = 0;
+		var claim = Host.Find("HUD/SunProfitsPopup/ClaimButton").GetComponent<OneAtATimeButton>();
+		claim.OnClick.AddListener(() => clicks++);
+		Run("tap HUD UIManager.OpenMenu HUD/SunProfitsPopup");
+		var button = claim.GetComponent<Button>();
+		button.OnPointerClick(null); button.OnPointerClick(null);
+		Run("wait 0.2", "tap HUD UIManager.OpenMenu HUD/SunProfitsPopup");
+		button.OnPointerClick(null);
+		Assert.Equal(2, clicks);
+
+		var plot = new GameObject("plotImg");
+		ui.MakeNotificationBannerObject("Hello");
+		var banner = ui.BannerParent.GetChild(ui.BannerParent.childCount - 1);
+		banner.GetComponent<NotificationItemPlant>().SetupNotification("Hi", null, plot);
+		Assert.Equal("Hi", banner.GetComponent<NotificationItemPlant>().NotificationText.text);
+		Assert.Equal(banner.GetComponent<NotificationItemPlant>().PlotImgNode, plot.transform.parent);
+		Run("tap " + Host.PathOf(banner) + "/CloseButton DeleteGameObject.DeleteObject");
+		Assert.NotNull(banner.gameObject);
+		Run("wait 0.2");
+		Assert.True(banner == null);
+	}
+
+	[Fact]
+	public void HoldTouchMaskStepAndPetHelpers()
+	{
+		Start();
+		var amounts = new List<long>();
+		var hold = Host.Find("HUD/UpgradeMenu/HoldButton");
+		hold.GetComponent<ButtonHold>().OnHold.AddListener(amounts.Add);
+		((IPointerDownHandler)hold.GetComponent<ObservablePointerDownTrigger>()).OnPointerDown(null);
+		Run("wait 1");
+		((IPointerUpHandler)hold.GetComponent<ObservablePointerUpTrigger>()).OnPointerUp(null);
+		int held = amounts.Count;
+		Run("wait 1");
+		Assert.True(held > 1 && amounts.Last() == held);
+		Assert.Equal(held, amounts.Count);
+
+		Run("tap HUD UIManager.OpenGemShop");
+		int touched = 0;
+		Service<TouchDetector>().ScreenTouched.Subscribe(_ => touched++);
+		Assert.False(Find<TouchDetectorManager>().IsRaycastLocationValid(Vector2.zero, null));
+		Assert.True(Find<Touchable>().IsRaycastLocationValid(Vector2.zero, null));
+		Assert.Equal(1, touched);
+		Assert.Equal(Color.clear, Find<Touchable>().color);
+
+		Run("tap HUD UIManager.OpenFarmMastery");
+		var mask = Find<ParentMask>();
+		((RectTransform)mask.transform).sizeDelta = new Vector2(50, 50);
+		((RectTransform)mask.transform.parent).sizeDelta = new Vector2(100, 100);
+		mask.transform.localPosition = new Vector3(20, 0, 0);
+		mask.sourceTexture.Value = Sprite.Create(new Texture2D(200, 100), new Rect(0, 0, 200, 100), Vector2.zero);
+		Assert.Equal(new Rect(40, 25, 100, 50), mask.GetComponent<Image>().sprite.rect);
+
+		var step = Host.Find("HUD/TutorialGoal/MegaReward");
+		Run("tap HUD/TutorialGoal/MegaReward MegaRewardStepManager.Init 2");
+		Assert.False(step.activeSelf);
+		Player.MegaPlayerGoalStep.Value = 2;
+		Assert.True(step.activeSelf);
+
+		Player.DurableMarketSeedMultiplier.Value = 2;
+		var cat = Engine.AllComponents.OfType<Animator>().First(a => a.name.StartsWith("petsSceneCat"));
+		Player.SunTimer.Value = 10;
+		Assert.Equal(true, cat.recordedParameters["Sun"]);
+		Assert.DoesNotContain(Engine.AllComponents.OfType<Animator>(), a => a.name.StartsWith("petsSceneDog"));
+	}
+
+	[Fact]
+	public void WeightedJobsReportProgressInOrder()
+	{
+		Start();
+		var type = typeof(GameService).Assembly.GetType("WeightedJob");
+		int ran = 0;
+		var jobs = Array.CreateInstance(type, 2);
+		for (int i = 0; i < 2; i++) jobs.SetValue(Activator.CreateInstance(type, (Action)(() => ran++)), i);
+		var progress = new List<float>();
+		((IObservable<float>)type.GetMethod("AsObservable").Invoke(null, new object[] { jobs })).Subscribe(progress.Add);
+		Run("wait 3");
+		Assert.Equal(2, ran);
+		Assert.Equal(new[] { 0f, 0.075f, 0.2875f, 0.5f, 0.575f, 0.7875f, 1f }, progress.Select(p => (float)Math.Round(p, 4)));
+	}
+
+	[Fact]
+	public void SceneManagerLoadsMainWithItsArguments()
+	{
+		Start();
+		var args = new MainArguments();
+		FarmAway.SceneManager.LoadLevel("Main", args);
+		Run("wait 1");
+		Assert.Same(args, FarmAway.SceneManager.Arguments(() => new MainArguments()));
+		Assert.Equal("fallback", FarmAway.SceneManager.Arguments(() => "fallback"));   // wrong type
+		var oldManager = Find<GameManager>();
+
+		AsyncOperation held = null;
+		FarmAway.SceneManager.LoadLevelAsync("Main").Subscribe(op => held = op);
+		Run("wait 1");
+		Assert.False(held.isDone || held.allowSceneActivation);   // held until the caller's transition ends
+		Assert.True(oldManager != null);
+		held.allowSceneActivation = true;
+		Run("wait 1");
+		Assert.True(held.isDone && oldManager == null);
+		Assert.Null(FarmAway.SceneManager.arguments);
+		Assert.Equal(9, Game.Plots.Count);
+	}
+
+	[Theory]
+	[InlineData("addToGemsX50", IAPRewardType.addToGems, 50f)]
+	[InlineData("addToGemsX1.5", IAPRewardType.addToGems, 1.5f)]
+	[InlineData("noSuchTypeX5", null, 0f)]
+	[InlineData("addToGems", null, 0f)]
+	public void IAPRewardsParse(string raw, IAPRewardType? type, float amount)
+	{
+		if (type == null) { Assert.ThrowsAny<Exception>(() => IAPReward.parseIAPReward(raw)); return; }
+		var r = IAPReward.parseIAPReward(raw);
+		Assert.Equal(type, r.RewardType);
+		Assert.Equal(amount, r.RewardAmount);
+	}
+
+	[Fact]
+	public void EncryptorAndOperatorHelpers()
+	{
+		var enc = new EncryptorImpl();
+		var secret = enc.Encrypt("{\"Gems\":\"5e0\"} äö");
+		Assert.DoesNotContain("Gems", secret);
+		Assert.Equal("{\"Gems\":\"5e0\"} äö", enc.Decrypt(secret));
+		Assert.ThrowsAny<Exception>(() => enc.Decrypt("not base64!"));
+
+		Assert.True(L.or(false, true) && !L.and(true, false));
+		Assert.Equal(7L, L.plus(3L, 4L));
+		Assert.Equal(12.0, L.multiply(3.0, 4.0));
+		Assert.Throws<SystemException>(() => L.throwA<int>("boom"));
+	}
+
+	[Fact]
+	public void GameServiceFormulas()
+	{
+		CacheSettings("{\"PrestigePointFormulaDenominatorExp\":6,\"PrestigePointFormulaRoot\":0.5}");
+		Start();
+		Assert.Equal(2674, Game.calculateNewPrestigePoints(BigDouble.create(4, 6)).ToInt());
+		Assert.Equal(0, Game.calculateNewPrestigePoints(new BigDouble(0)).ToInt());
+		Assert.Equal(3, Game.PrestigeMultiplier(new BigDouble(100)).ToInt());
+		Assert.Equal(0, Game.calculateGoldGainedWhileAway(3600).ToInt());
+		Menu("UnlockAll");
+		Player.FarmState["Carrots"].Farmer.Value = true;
+		Assert.True(Game.calculateGoldGainedWhileAway(3600) > Game.calculateGoldGainedWhileAway(60));
+	}
+}
