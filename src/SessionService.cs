@@ -4,7 +4,7 @@ using UnityEngine;
 using Zenject;
 
 /// <summary>
-/// Counts the player's sessions. A start, or a return to the app after NewSessionAfterSeconds
+/// Counts the player's sessions. A start of the app, or a return to the app after NewSessionAfterSeconds
 /// away, begins a session: the time of the one before is added to the time played, the days
 /// since install are counted, and the per-session counters start again. appComesForeground
 /// tells of every start and return.
@@ -16,6 +16,7 @@ public class SessionService : IInitializable
     [Inject] PlayerData player;
     [Inject] TimeService timeService;
     [Inject(Id = "Root")] GameObject root;
+    [Inject] MainArguments arguments;
 
     Subject<Unit> m_foreground = new Subject<Unit>();
     long m_pausedAt;
@@ -37,7 +38,10 @@ public class SessionService : IInitializable
             })
             .AddTo(root);
 
-        startSession();
+        // A scene entered through a transition (a harvest, a reload) goes on with the session.
+        if (arguments.Transition == null) {
+            startSession();
+        }
         m_foreground.OnNext(Unit.Default);
     }
 

@@ -152,6 +152,7 @@ public class FarmTests : GameTest
 		Assert.Equal(0, Player.Money.Value.ToInt());
 		Assert.Equal(0, Player.GenerationLifeTimeEarnings.Value.ToInt());
 		Assert.Equal(1, Player.HarvestsDone.Value);
+		Assert.Equal(1, Player.SessionNumber.Value); // the reload goes on with the session
 		Assert.True(Plot("Carrots").State.Locked.Value);
 		Assert.True(Find<HarvestManager>().HarvestEndEvent.activeSelf);
 		Run("wait 2.5");
