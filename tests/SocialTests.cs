@@ -70,10 +70,6 @@ public class SocialTests : GameTest
 
 		Run("tap HUD/GiftingManager GiftingManager.OpenAllGifts");
 		Host.Wait(3);
-		Assert.Equal(2, Player.LifeTimeGiftsOpened);
-		Assert.Equal(new[] { "mole" }, Gifting.ReceiveItems.Select(i => i.Gift.FromID));
-		Run("tap HUD UIManager.OpenMoleMenu", "tap HUD/MoleMenu/MoleInboxTab/ReceiveGiftTransform/DeveloperGift(Clone) GiftMenuItem.OpenSingleGift");
-		Host.Wait(1);
 		Assert.Equal(3, Player.LifeTimeGiftsOpened);
 		Assert.Equal(5 * rewards.Count(r => r == IAPRewardType.addToGems), Player.Gems.Value.ToInt());
 		Assert.Equal(rewards.Contains(IAPRewardType.multiplySeeds), Player.PrestigePoints.Value > 0);
