@@ -38,7 +38,7 @@ public static class Host
 			case "resume": if (Paused) { Paused = false; Engine.Pause(false); } break;
 			case "key":
 				var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
-				Engine.KeyDown(key); Engine.KeyUp(key); Wait(FrameSeconds);
+				Engine.KeyUp(key); Wait(FrameSeconds);
 				break;
 			case "screen": foreach (var l in Screen()) Console.WriteLine(l); break;
 			case "quit":

@@ -37,10 +37,10 @@ namespace FGAudio.Zenject
             }).AddTo(root);
         }
 
-        public void PlaySound(string clipName, float volume)
+        public void PlaySound(string clipName)
         {
             if (data.SoundsOn.Value) {
-                m_effects.PlayOneShot(loader.Load(clipName), volume);
+                m_effects.PlayOneShot(loader.Load(clipName));
             }
         }
 

@@ -8,7 +8,7 @@ namespace FGAudio.Zenject
     /// </summary>
     public class DefaultAudioLoader : MonoBehaviour, AudioLoader
     {
-        public string Folder = "Audio/";
+        const string Folder = "Audio/";
 
         Dictionary<string, AudioClip> m_loaded = new Dictionary<string, AudioClip>();
 

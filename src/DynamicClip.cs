@@ -10,10 +10,9 @@ public class DynamicClip : Playable
     [Inject] AudioService audioService;
 
     public string ClipName;
-    public float Volume = 1f;
 
     public override void Play()
     {
-        audioService.PlaySound(ClipName, Volume);
+        audioService.PlaySound(ClipName);
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Big;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,6 +18,7 @@ public class UIManager : MonoBehaviour
     [Inject] LocalizationService loc;
     [Inject] GameInstantiator instantiator;
     [Inject] PlayerGoals goals;
+    [Inject] GemShopManager gemShop;
 
     /// <summary>Seconds a banner stays on screen.</summary>
     public float BannerSeconds = 3f;
@@ -71,6 +73,8 @@ public class UIManager : MonoBehaviour
     public Transform UpgradePanelParent;
     public GameObject LanguageButtonPrefab;
     public Transform LanguageButtonParent;
+    public GameObject IAPMenuItemPrefab;
+    public GameObject GemMenuItemPrefab;
 
     /// <summary>Plot names of collect swipes, and of swipes during the harvest event.</summary>
     public ReactiveProperty<string> CollectSwipes = Observable.Never<string>().ToReactiveProperty();
@@ -128,6 +132,20 @@ public class UIManager : MonoBehaviour
             button.name = "Language" + loc.SupportedLanguages[i];
             button.transform.SetParent(LanguageButtonParent, false);
             button.GetComponent<UILanguageButton>().Setup(i, loc, game);
+        }
+
+        // The gem shop lists the store's gem packs, then the gem items, each set up before its Start.
+        foreach (IAPItem itm in IAPService.Items.Values.Where(i => i.Reward.RewardType == IAPRewardType.addToGems)) {
+            GameObject item = instantiator.Instantiate(IAPMenuItemPrefab);
+            item.name = itm.Name;
+            item.transform.SetParent(GemShop.transform.Find("IAPItems"), false);
+            item.GetComponent<IAPMenuItem>().SetupIAP(itm);
+        }
+        foreach (GemItem itm in gemShop.Items.Values) {
+            GameObject item = instantiator.Instantiate(GemMenuItemPrefab);
+            item.name = itm.ProductID;
+            item.transform.SetParent(GemShop.transform.Find("GemItems"), false);
+            item.GetComponent<GemMenuItem>().SetupGemItem(itm);
         }
 
         BackButton.onClick.AddListener(OnBackButton);
@@ -248,15 +266,11 @@ public class UIManager : MonoBehaviour
     public void OpenWelcomeBackPopUp() { OpenMenu(WelcomeBackPopup); }
     public void CloseWelcomeBackPopup(string exitReason) { closeMenu(WelcomeBackPopup, exitReason); }
 
-    public void OpenPayDayImminentMenu() { OpenMenu(PayDayImminentMenu); }
     public void OpenPayDayImminentMenuFromStartUp() { OpenMenu(PayDayImminentMenu); }
-    public void ClosePayDayImminentMenu(string exitReason) { closeMenu(PayDayImminentMenu, exitReason); }
 
     public void OpenThanksPopupMenu() { OpenMenu(ThanksPopupMenu); }
-    public void CloseThanksPopupMenu(string exitReason) { closeMenu(ThanksPopupMenu, exitReason); }
 
     public void OpenBundleThanksPopupMenu() { OpenMenu(BundleThanksPopupMenu); }
-    public void CloseBundleThanksPopupMenu(string exitReason) { closeMenu(BundleThanksPopupMenu, exitReason); }
 
     public void OpenMoleMenu()
     {
@@ -284,8 +298,6 @@ public class UIManager : MonoBehaviour
         }
         OpenMenu(XpromoPopup);
     }
-
-    public void CloseXpromoPopup(string exitReason) { closeMenu(XpromoPopup, exitReason); }
 
     public void ToggleLanguageConfirmation(bool show)
     {
@@ -323,16 +335,12 @@ public class UIManager : MonoBehaviour
     public void CloseImprovementOffice(string exitReason) { closeMenu(ImprovementOffice, exitReason); }
 
     public void OpenGemShop() { OpenMenu(GemShop); }
-    public void CloseGemShop(string exitReason) { closeMenu(GemShop, exitReason); }
 
     public void OpenFarmMastery() { OpenMenu(FarmMastery); }
-    public void CloseFarmMastery(string exitReason) { closeMenu(FarmMastery, exitReason); }
 
     public void OpenSettingsMenu() { OpenMenu(SettingsMenu); }
-    public void CloseSettingsMenu(string exitReason) { closeMenu(SettingsMenu, exitReason); }
 
     public void OpenPlayerStatsMenu() { OpenMenu(PlayerStatsMenu); }
-    public void ClosePlayerStatsMenu(string exitReason) { closeMenu(PlayerStatsMenu, exitReason); }
 
     public void OpenDebugMenu() { OpenMenu(DebugMenu); }
     public void CloseDebugMenu(string exitReason) { closeMenu(DebugMenu, exitReason); }

@@ -3,9 +3,7 @@ namespace UnityEngine.Advertisements
 {
     public static class Advertisement
     {
-        public static bool isSupported { get { return true; } }
-        public static bool isInitialized { get; private set; }
-        public static bool isShowing { get; private set; }
+        static bool isInitialized, isShowing;
 
         public static void Initialize(string gameId, bool testMode = false)
         {
@@ -16,11 +14,6 @@ namespace UnityEngine.Advertisements
         public static bool IsReady(string placementId = null)
         {
             return isInitialized && !isShowing;
-        }
-
-        public static void Show(ShowOptions showOptions)
-        {
-            Show(null, showOptions);
         }
 
         public static void Show(string placementId = null, ShowOptions showOptions = null)

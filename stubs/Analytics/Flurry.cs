@@ -10,25 +10,18 @@ namespace Analytics
         public static readonly List<(string Name, Dictionary<string, string> Parameters)> Events =
             new List<(string Name, Dictionary<string, string> Parameters)>();
 
-        public string UserId { get; private set; }
-        public string AppVersion { get; private set; }
-        public bool SessionStarted { get; private set; }
-
         public void LogUserID(string userId)
         {
-            UserId = userId;
             Debug.Log("Flurry: user " + userId);
         }
 
         public void LogAppVersion(string version)
         {
-            AppVersion = version;
             Debug.Log("Flurry: app version " + version);
         }
 
         public void StartSession(string iosApiKey, string androidApiKey)
         {
-            SessionStarted = true;
             Debug.Log("Flurry: session started");
         }
 

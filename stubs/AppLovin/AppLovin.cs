@@ -6,8 +6,6 @@ public static class AppLovin
     static bool initialized;
     static string listener;
 
-    public static void SetSdkKey(string sdkKey) { }
-
     public static void InitializeSdk()
     {
         initialized = true;
@@ -15,12 +13,6 @@ public static class AppLovin
     }
 
     public static void SetUnityAdListener(string gameObjectName) { listener = gameObjectName; }
-
-    public static void PreloadInterstitial() { Send("LOADEDINTER"); }
-
-    public static bool HasPreloadedInterstitial() { return initialized; }
-
-    public static void ShowInterstitial() { Send("DISPLAYEDINTER", "HIDDENINTER"); }
 
     public static void LoadRewardedInterstitial() { Send("LOADEDREWARDED"); }
 

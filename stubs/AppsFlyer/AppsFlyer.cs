@@ -5,7 +5,7 @@ using UnityEngine;
 public static class AppsFlyer
 {
     public static readonly List<string> Events = new List<string>();
-    public static string AppId { get; private set; }
+    static string AppId;
 
     public static void setAppsFlyerKey(string devKey) { }
 

@@ -1,10 +1,10 @@
-// Analytics service stand-in: the device's advertising id, from AttributionID.AdId (a new id per run unless the host sets one).
+// Analytics service stand-in: the device's advertising id, from AttributionID.AdId (a new id per run).
 using System;
 using UnityEngine;
 
 public static class AttributionID
 {
-    public static string AdId = Guid.NewGuid().ToString();
+    static readonly string AdId = Guid.NewGuid().ToString();
 
     public static string GetAdId()
     {

@@ -1,10 +1,8 @@
-// Device stand-in: whether the Facebook app is installed, from FBAppStatus.Installed (set by the host).
+// Device stand-in: whether the Facebook app is installed; it is not on this device.
 namespace FBAppStatusPlugin
 {
     public static class FBAppStatus
     {
-        public static bool Installed;
-
-        public static bool isFBAppInstalled() { return Installed; }
+        public static bool isFBAppInstalled() { return false; }
     }
 }

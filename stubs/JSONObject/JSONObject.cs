@@ -17,17 +17,11 @@ public class JSONObject
     public double n;
     public long i;
     // True when the number is a whole number kept exactly in i.
-    public bool useInt;
+    bool useInt;
     public bool b;
 
-    public float f { get { return (float)n; } }
-
-    public bool IsNull { get { return type == Type.NULL; } }
-    public bool IsNumber { get { return type == Type.NUMBER; } }
-    public bool IsString { get { return type == Type.STRING; } }
-    public bool IsBool { get { return type == Type.BOOL; } }
-    public bool IsArray { get { return type == Type.ARRAY; } }
-    public bool IsObject { get { return type == Type.OBJECT; } }
+    bool IsArray { get { return type == Type.ARRAY; } }
+    bool IsObject { get { return type == Type.OBJECT; } }
 
     public JSONObject() { }
 
@@ -38,8 +32,6 @@ public class JSONObject
         if (t == Type.OBJECT) keys = new List<string>();
     }
 
-    public static JSONObject Create() { return new JSONObject(); }
-    public static JSONObject Create(Type t) { return new JSONObject(t); }
     public static JSONObject Create(bool val) { return new JSONObject(Type.BOOL) { b = val }; }
     public static JSONObject Create(long val) { return new JSONObject(Type.NUMBER) { n = val, i = val, useInt = true }; }
     public static JSONObject Create(int val) { return Create((long)val); }
@@ -100,11 +92,6 @@ public class JSONObject
         return null;
     }
 
-    public bool HasField(string name)
-    {
-        return GetField(name) != null;
-    }
-
     // Adds to an array; any other type becomes an empty array first.
     public void Add(JSONObject obj)
     {
@@ -116,13 +103,6 @@ public class JSONObject
         }
         list.Add(obj ?? new JSONObject());
     }
-
-    public void Add(string val) { Add(CreateStringObject(val)); }
-    public void Add(bool val) { Add(Create(val)); }
-    public void Add(int val) { Add(Create(val)); }
-    public void Add(long val) { Add(Create(val)); }
-    public void Add(float val) { Add(Create(val)); }
-    public void Add(double val) { Add(Create(val)); }
 
     // Adds a field to an object; any other type becomes an empty object first.
     public void AddField(string name, JSONObject obj)
@@ -139,29 +119,13 @@ public class JSONObject
 
     public void AddField(string name, string val) { AddField(name, CreateStringObject(val)); }
     public void AddField(string name, bool val) { AddField(name, Create(val)); }
-    public void AddField(string name, int val) { AddField(name, Create(val)); }
     public void AddField(string name, long val) { AddField(name, Create(val)); }
-    public void AddField(string name, float val) { AddField(name, Create(val)); }
-    public void AddField(string name, double val) { AddField(name, Create(val)); }
-
-    // Replaces the field's value, or adds the field.
-    public void SetField(string name, JSONObject obj)
-    {
-        int k = IsObject ? keys.IndexOf(name) : -1;
-        if (k < 0) AddField(name, obj);
-        else list[k] = obj ?? new JSONObject();
-    }
 
     public override string ToString()
     {
-        return ToString(false);
-    }
-
-    public string ToString(bool pretty)
-    {
         using (var stream = new MemoryStream())
         {
-            using (var writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = pretty, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
+            using (var writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
                 Write(writer);
             return Encoding.UTF8.GetString(stream.ToArray());
         }

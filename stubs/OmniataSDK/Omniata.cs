@@ -17,13 +17,8 @@ namespace OmniataSDK
         public static string analyzerUrl;
         public static string engagerUrl;
 
-        public string ApiKey { get; private set; }
-        public string UserId { get; private set; }
-
         public void appDidLaunch(string apiKey, string userId, string org, LogLevel logLevel)
         {
-            ApiKey = apiKey;
-            UserId = userId;
             analyzerUrl = "omniata:" + org + "/event?";
             engagerUrl = "omniata:" + org + "/channel?";
             Debug.Log("Omniata: launched for user " + userId + " of " + org);

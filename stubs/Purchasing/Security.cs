@@ -18,12 +18,7 @@ namespace UnityEngine.Purchasing.Security
         string productID { get; }
     }
 
-    public class IAPSecurityException : Exception
-    {
-        public IAPSecurityException(string message) : base(message) { }
-    }
-
-    public class InvalidReceiptDataException : IAPSecurityException
+    public class InvalidReceiptDataException : Exception
     {
         public InvalidReceiptDataException(string message) : base(message) { }
     }

@@ -24,7 +24,6 @@ namespace UnityEngine.Purchasing
     public interface IStoreController
     {
         ProductCollection products { get; }
-        void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
     }
 
@@ -71,7 +70,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            Products.Add(new ProductDefinition(id, type));
+            Products.Add(new ProductDefinition(id));
             return this;
         }
 
@@ -101,12 +100,10 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; private set; }
         public string storeSpecificId { get { return id; } }
-        public ProductType type { get; private set; }
 
-        public ProductDefinition(string id, ProductType type)
+        public ProductDefinition(string id)
         {
             this.id = id;
-            this.type = type;
         }
     }
 
@@ -175,10 +172,10 @@ namespace UnityEngine.Purchasing
         public void InitiatePurchase(string productId)
         {
             InitiatePurchase(products.all.FirstOrDefault(p => p.definition.id == productId)
-                ?? new Product { definition = new ProductDefinition(productId, ProductType.Consumable), metadata = new ProductMetadata() });
+                ?? new Product { definition = new ProductDefinition(productId), metadata = new ProductMetadata() });
         }
 
-        public void InitiatePurchase(Product product)
+        void InitiatePurchase(Product product)
         {
             bool paid = StandInStore.NextPurchasePaid && product.availableToPurchase;
             StandInStore.NextPurchasePaid = false;

@@ -3,19 +3,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class RuntimeAnimatorController : Object { }
-
 	public struct AnimatorStateInfo
 	{
 		internal string stateName;
 		public float normalizedTime { get; internal set; }
 		public float length { get; internal set; }
-		public bool IsName(string name) { return stateName == name; }
 	}
 
 	public class Animator : Behaviour
 	{
-		public RuntimeAnimatorController runtimeAnimatorController;
 		public float speed = 1f;
 		[System.NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		[System.NonSerialized] string state;
@@ -24,18 +20,11 @@ namespace UnityEngine
 
 		/// <summary>Every parameter set so far (triggers are true until reset).</summary>
 		public IReadOnlyDictionary<string, object> recordedParameters { get { return parameters; } }
-		/// <summary>The state last played.</summary>
-		public string playedState { get { return state; } }
 
 
 		public void SetTrigger(string name) { parameters[name] = true; }
-		public void ResetTrigger(string name) { parameters[name] = false; }
 		public void SetBool(string name, bool value) { parameters[name] = value; }
-		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool b && b; }
-		public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int i ? i : 0; }
-		public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float f ? f : 0f; }
 
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
 		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
@@ -61,13 +50,11 @@ namespace UnityEngine
 			behaviours.Add(b);
 			return b;
 		}
-		public T GetBehaviour<T>() where T : StateMachineBehaviour { foreach (var b in behaviours) if (b is T t) return t; return null; }
 	}
 
 	public abstract class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 	}
 }

@@ -23,11 +23,10 @@ namespace UnityEngine
 				return path;
 			}
 		}
-		public static NetworkReachability internetReachability { get { return Engine.InternetReachability; } }
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static string version { get { return Engine.Version; } }
 		public static string bundleIdentifier { get { return Engine.BundleIdentifier; } }
-		public static string identifier { get { return Engine.BundleIdentifier; } }
-		public static RuntimePlatform platform { get { return Engine.Platform; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static SystemLanguage systemLanguage { get { return Engine.SystemLanguage; } }
 		public static bool genuine { get { return false; } }
 		public static bool genuineCheckAvailable { get { return false; } }
@@ -36,14 +35,12 @@ namespace UnityEngine
 		public static void OpenURL(string url)
 		{
 			Debug.Log("OpenURL: " + url);
-			Engine.OpenedUrls.Add(url);
 		}
 		public static void LoadLevel(string name) { Engine.RequestLevel(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.RequestLevel(name); }
 		public static void Quit()
 		{
 			Debug.Log("Application.Quit");
-			Engine.QuitRequested = true;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Engine stand-in: camera with orthographic/perspective viewport mapping
+// Engine stand-in: camera with orthographic viewport mapping
 using System;
 using System.Linq;
 
@@ -6,9 +6,7 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public float fieldOfView = 60f;
 
 		/// <summary>The first enabled camera tagged "MainCamera" in the scene.</summary>
 		public static Camera main
@@ -18,7 +16,7 @@ namespace UnityEngine
 
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
-		float HalfHeight(float distance) { return orthographic ? orthographicSize : distance * (float)Math.Tan(fieldOfView * Math.PI / 360.0); }
+		float HalfHeight(float distance) { return orthographicSize; }
 
 		/// <summary>No screen or render target here: nothing is drawn.</summary>
 		public void Render() { }

@@ -18,29 +18,19 @@ namespace UnityEngine
 		public static event Action<GameObject> Instantiated;
 
 		public static string PersistentDataPath;
-		public static NetworkReachability InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static SystemLanguage SystemLanguage = SystemLanguage.English;
-		public static RuntimePlatform Platform = RuntimePlatform.Android;
-		public static string Version = "1.0";
-		public static string BundleIdentifier = "com.example.farm";
-		public static int ScreenWidth = 1080, ScreenHeight = 1920;
-		/// <summary>URLs the game asked to open, in order.</summary>
-		public static readonly List<string> OpenedUrls = new List<string>();
-		public static bool QuitRequested;
-		/// <summary>The touches Input reports (the host sets them, e.g. for force touch).</summary>
-		public static readonly List<Touch> Touches = new List<Touch>();
-		internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>();
+		internal const string Version = "1.0", BundleIdentifier = "com.example.farm";
+		internal const int ScreenWidth = 1080, ScreenHeight = 1920;
+		internal static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
 
 		public static void SetRandomSeed(int seed) { Random.InitState(seed); }
-		/// <summary>The key goes down (KeyDown) or up (KeyUp) during the next frame.</summary>
-		public static void KeyDown(KeyCode key) { keysDown.Add(key); keysHeld.Add(key); }
-		public static void KeyUp(KeyCode key) { keysUp.Add(key); keysHeld.Remove(key); }
+		/// <summary>The key is released during the next frame.</summary>
+		public static void KeyUp(KeyCode key) { keysUp.Add(key); }
 
 		/// <summary>Root objects of the scene (DontDestroyOnLoad ones too; prefabs not).</summary>
 		public static IEnumerable<GameObject> Objects { get { return SceneObjects().Where(g => g.transform.parent == null).ToList(); } }
 		/// <summary>Every component of every scene object, active or not.</summary>
 		public static IEnumerable<Component> AllComponents { get { return SceneObjects().SelectMany(g => g.components).ToList(); } }
-		public static bool SceneStarted { get { return live; } }
 
 		/// <summary>Makes the object a prefab (an asset: no lifecycle, not in the scene); Resources.Load(path) returns it. Register before StartScene.</summary>
 		public static void RegisterPrefab(string resourcePath, GameObject prefab)
@@ -70,7 +60,6 @@ namespace UnityEngine
 			CallAll("LateUpdate");
 			StepCoroutines(true);
 			ProcessDestroy();
-			keysDown.Clear();
 			keysUp.Clear();
 			if (pendingLevel != null && pendingLevelOp.allowSceneActivation) DoLoadLevel();
 		}
@@ -95,12 +84,11 @@ namespace UnityEngine
 
 		/// <summary>Starts a coroutine owned by no object.</summary>
 		public static Coroutine StartCoroutine(IEnumerator routine) { return RunCoroutine(routine, null); }
-		public static void StopCoroutine(Coroutine routine) { StopCoroutines(c => c == routine); }
 
 		/// <summary>Blocks until every WWW request in flight has completed (or the timeout passed).</summary>
 		public static bool WaitForRequests(int timeoutMs = 10000) { return WWW.WaitAll(timeoutMs); }
 
-		/// <summary>Forgets every object (no callbacks), prefab, coroutine, Instantiated handler, the clock and the PlayerPrefs cache; device settings back to defaults.</summary>
+		/// <summary>Forgets every object (no callbacks), prefab, coroutine, Instantiated handler, the clock; device settings back to defaults.</summary>
 		public static void Reset()
 		{
 			foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
@@ -112,12 +100,8 @@ namespace UnityEngine
 			live = false;
 			pendingLevel = null;
 			Time.Reset();
-			PlayerPrefs.cache = null;
-			InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			SystemLanguage = SystemLanguage.English;
-			Touches.Clear(); keysDown.Clear(); keysUp.Clear(); keysHeld.Clear();
-			OpenedUrls.Clear();
-			QuitRequested = false;
+			keysUp.Clear();
 			Time.timeScale = 1f;
 			AudioListener.pause = false;
 			Social.Reset();

@@ -21,7 +21,6 @@ namespace UnityEngine
 			textures = new Dictionary<string, Texture>(source.textures);
 		}
 
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public void SetTexture(string name, Texture value) { textures[name] = value; }
 		public Texture GetTexture(string name) { Texture t; return textures.TryGetValue(name, out t) ? t : null; }
 	}

@@ -21,14 +21,5 @@ namespace UnityEngine
 				return new Vector2((float)(Math.Cos(angle) * r), (float)(Math.Sin(angle) * r));
 			}
 		}
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				Vector3 v;
-				do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f);
-				return v;
-			}
-		}
 	}
 }

@@ -6,7 +6,6 @@ namespace UnityEngine.SocialPlatforms
 {
 	public interface ILocalUser
 	{
-		string userName { get; }
 		bool authenticated { get; }
 		void Authenticate(Action<bool> callback);
 	}
@@ -18,7 +17,6 @@ namespace UnityEngine
 	{
 		class LocalUser : ILocalUser
 		{
-			public string userName { get { return "Local Player"; } }
 			public bool authenticated { get; set; }
 			public void Authenticate(Action<bool> callback)
 			{

@@ -23,7 +23,6 @@ namespace UnityEngine
 			}
 		}
 		public static string deviceModel { get { return "Host " + RuntimeInformation.OSArchitecture; } }
-		public static string deviceName { get { return Environment.MachineName; } }
 		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
 	}
 }

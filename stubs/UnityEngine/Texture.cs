@@ -31,10 +31,6 @@ namespace UnityEngine
 		}
 		static int BigEndian(byte[] d, int i) { return d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3]; }
 
-		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
-		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) { pixels[y * width + x] = c; encoded = null; } }
-		public Color[] GetPixels() { return Array.ConvertAll(pixels, p => (Color)p); }
-		public void SetPixels(Color[] colors) { for (int i = 0; i < Math.Min(colors.Length, pixels.Length); i++) pixels[i] = colors[i]; encoded = null; }
 		/// <summary>Nothing is rendered here: the pixels stay as they are.</summary>
 		public void ReadPixels(Rect source, int destX, int destY) { encoded = null; }
 		public void Apply() { }

@@ -6,8 +6,6 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
-		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 
@@ -15,16 +13,14 @@ namespace UnityEngine
 		{
 			time += seconds * timeScale;
 			unscaledTime += seconds;
-			realtimeSinceStartup += seconds;
 			if (!frame) return;
 			frameCount++;
 			deltaTime = seconds * timeScale;
-			unscaledDeltaTime = seconds;
 		}
 
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
+			time = deltaTime = unscaledTime = 0f;
 			frameCount = 0;
 		}
 	}

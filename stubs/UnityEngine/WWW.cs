@@ -65,7 +65,6 @@ namespace UnityEngine
 		public string error { get { return done ? err : null; } }
 		public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
-		public Dictionary<string, string> responseHeaders { get { return done ? new Dictionary<string, string>(received) : new Dictionary<string, string>(); } }
 		public Texture2D texture
 		{
 			get

@@ -18,7 +18,7 @@ public static class XPromoPlugin
     }
 
     public static readonly HashSet<string> InstalledApps = new HashSet<string>();
-    public static readonly HashSet<string> SupportedApps = new HashSet<string> { "BUILDAWAY", "MINEAWAY" };
+    static readonly HashSet<string> SupportedApps = new HashSet<string> { "BUILDAWAY", "MINEAWAY" };
 
     static readonly Subject<XPromoAction> actions = new Subject<XPromoAction>();
     public static IObservable<XPromoAction> XPromoActions { get { return actions; } }

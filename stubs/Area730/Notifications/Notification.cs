@@ -8,9 +8,6 @@ namespace Area730.Notifications
         public int Id;
         public string Title;
         public string Body;
-        public string SmallIcon;
-        public string LargeIcon;
-        public string Ticker;
         public TimeSpan Delay;
 
         public override string ToString()

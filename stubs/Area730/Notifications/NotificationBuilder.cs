@@ -12,9 +12,10 @@ namespace Area730.Notifications
             notification = new Notification { Id = id, Title = title, Body = body };
         }
 
-        public NotificationBuilder setSmallIcon(string icon) { notification.SmallIcon = icon; return this; }
-        public NotificationBuilder setLargeIcon(string icon) { notification.LargeIcon = icon; return this; }
-        public NotificationBuilder setTicker(string ticker) { notification.Ticker = ticker; return this; }
+        // Icons and ticker text are drawn by the device's tray, which this stand-in has not.
+        public NotificationBuilder setSmallIcon(string icon) { return this; }
+        public NotificationBuilder setLargeIcon(string icon) { return this; }
+        public NotificationBuilder setTicker(string ticker) { return this; }
         public NotificationBuilder setDelay(TimeSpan delay) { notification.Delay = delay; return this; }
 
         public Notification build() { return notification; }

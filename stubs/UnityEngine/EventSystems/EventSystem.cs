@@ -16,7 +16,6 @@ namespace UnityEngine.EventSystems
 	{
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public Vector2 position { get; set; }
-		public int pointerId { get; set; }
 	}
 
 	public interface IEventSystemHandler { }

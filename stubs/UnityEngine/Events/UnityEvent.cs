@@ -13,7 +13,6 @@ namespace UnityEngine.Events
 	{
 		internal List<Delegate> calls = new List<Delegate>();
 
-		public void RemoveAllListeners() { calls.Clear(); }
 		protected void Add(Delegate d) { calls.Add(d); }
 		protected void Remove(Delegate d) { calls.Remove(d); }
 

@@ -7,7 +7,6 @@ namespace UnityEngine.UI
 		static Material defaultMaterial;
 		[SerializeField] Color m_Color = Color.white;
 		[SerializeField] Material m_Material;
-		public bool raycastTarget = true;
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public virtual Material material
@@ -15,7 +14,6 @@ namespace UnityEngine.UI
 			get { return m_Material ?? (defaultMaterial = defaultMaterial ?? new Material(Shader.Find("UI/Default"))); }
 			set { m_Material = value; }
 		}
-		public RectTransform rectTransform { get { return transform as RectTransform; } }
 
 		protected virtual void OnEnable() { }
 		protected virtual void OnDisable() { }
@@ -32,7 +30,5 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		public Sprite sprite;
-		[SerializeField] float m_FillAmount = 1f;
-		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 	}
 }

@@ -75,6 +75,5 @@ namespace UnityEngine.UI
 			if (m_CaptionText != null) m_CaptionText.text = m_Value < options.Count ? options[m_Value].text ?? "" : "";
 		}
 		public void AddOptions(List<string> texts) { foreach (var t in texts) options.Add(new OptionData(t)); RefreshShownValue(); }
-		public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
 	}
 }

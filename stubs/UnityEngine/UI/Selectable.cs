@@ -9,17 +9,7 @@ namespace UnityEngine.UI
 		[SerializeField] bool m_Interactable = true;
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-		/// <summary>Interactable, and no CanvasGroup above forbids it.</summary>
-		public virtual bool IsInteractable()
-		{
-			if (!m_Interactable) return false;
-			for (var t = transform; t != null; t = t.parent)
-			{
-				var g = t.GetComponent<CanvasGroup>();
-				if (g != null && g.enabled && !g.interactable) return false;
-			}
-			return true;
-		}
+		public virtual bool IsInteractable() { return m_Interactable; }
 	}
 
 	public class Button : Selectable, EventSystems.IPointerClickHandler
