@@ -200,7 +200,7 @@ public class CloudSyncPopupManager : MonoBehaviour
 	
 	private void PopulateSaveGameTexts (PlayerData player, Text xpText, Text cropsText, Text timePlayedText)
 	{
-		var xp = game.PlayerXp.levels.TakeWhile( xpLevel => xpLevel.level < player.Experience.Value).ToArray().Length;
+		var xp = game.PlayerXp.levels.TakeWhile( xpLevel => xpLevel.level <= player.Experience.Value).ToArray().Length;
 		xpText.text = localization.Text("sync.Popup.Ready.Level", xp.ToString("D2"));
 		
 		var crops = player.MostPlotsUnlocked.Value < 9 ? player.MostPlotsUnlocked.Value : player.CardDatas.Where(cd => (int) cd.CardLevels.Value > 0 ).Count();

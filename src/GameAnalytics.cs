@@ -202,6 +202,7 @@ public class GameAnalytics : IInitializable {
         .AddTo(root);
 
         game.FriendFarmerAdded
+            .Skip(1)
             .Subscribe(_ => {
                 analytics.trackEvent("Friend_Invited", new Dictionary<string, string>() {
                 {"Invite_Type", "FB_Request"}}, 0);

@@ -241,9 +241,9 @@ public class GiftingService : IInitializable {
 		string randomRewardPopupText = loc.Text ("mailboxMole.randomReward");
 		foreach (GiftMenuItem itm in items) {
 			yield return new WaitForSeconds (0.25f); //yield before returning request
-			FriendFarmer isEm = null;
-			if(itm.Gift.SenderType == GiftSenderType.Dev || game.Player.FriendFarmers.TryGetValue(itm.Gift.FromID, out isEm)) {
-				itm.dataObjName.Write(isEm != null ? isEm.Name : itm.Gift.FromName);
+			FriendFarmer isEm;
+			if(game.Player.FriendFarmers.TryGetValue(itm.Gift.FromID, out isEm)) {
+				itm.dataObjName.Write(isEm.Name);
 				itm.OpenGift ();
 
 				while (itm.Opening) {

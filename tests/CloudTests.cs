@@ -83,6 +83,7 @@ public class CloudTests : GameTest, IDisposable
 		string b = ConflictOnDeviceB();
 		Assert.True(SyncMenuShown);
 		Assert.True(Find<CloudSyncPopupManager>().ReadyToSync.activeSelf);
+		Assert.Equal("Level 01", Find<CloudSyncPopupManager>().LocalXp.text);
 
 		Run("tap HUD/CloudSyncMenu CloudSyncPopupManager.UseCloudProgress", "tap HUD/CloudSyncMenu CloudSyncPopupManager.ConfirmCloudProgress");
 		Host.Wait(3);

@@ -68,8 +68,12 @@ public class SocialTests : GameTest
 		Assert.Equal(new[] { "100000000000002", "100000000000003", "mole" }, Gifting.ReceiveItems.Select(i => i.Gift.FromID).OrderBy(id => id));
 		var rewards = Gifting.ReceiveItems.Select(i => i.Gift.data.reward.RewardType).ToList();
 
-		Run("tap HUD/GiftingManager GiftingManager.OpenAllGifts");
+		Run("tap HUD UIManager.OpenMoleMenu", "tap HUD/GiftingManager GiftingManager.OpenAllGifts");
 		Host.Wait(3);
+		Assert.Equal(2, Player.LifeTimeGiftsOpened);
+		// Open-all leaves the developer's gift, which its own button opens.
+		Run("tap " + Host.PathOf(Gifting.ReceiveItems.Single(i => i.Gift.FromID == "mole").transform) + " GiftMenuItem.OpenSingleGift");
+		Host.Wait(1);
 		Assert.Equal(3, Player.LifeTimeGiftsOpened);
 		Assert.Equal(5 * rewards.Count(r => r == IAPRewardType.addToGems), Player.Gems.Value.ToInt());
 		Assert.Equal(rewards.Contains(IAPRewardType.multiplySeeds), Player.PrestigePoints.Value > 0);
@@ -162,6 +166,9 @@ public class SocialTests : GameTest
 		Assert.Equal("True", login["Logged_FB"]);
 		Assert.Contains(Flurry.Events, e => e.Name == "Ad_Watched");
 		Assert.Contains(Flurry.Events, e => e.Name == "IAP_Not_Complete");
+		Assert.DoesNotContain(Flurry.Events, e => e.Name == "Friend_Invited");
+		Run("tap HUD UIManager.FriendFarmerToggleChanged true", "tap " + Panel + "1/AddButton Button.OnPointerClick", "wait 1");
+		Assert.Equal("FB_Request", Flurry.Events.Single(e => e.Name == "Friend_Invited").Parameters["Invite_Type"]);
 		Assert.Contains(Flurry.Events, e => e.Name == "Gift_Opened" && e.Parameters["SenderType"] == "FBFriend");
 		Assert.Equal("1", Omniata.Events.Last(e => e.Name == "Gift_Opened").Parameters["Session_Number"]);
 

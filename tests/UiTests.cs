@@ -113,8 +113,8 @@ public class UiTests : GameTest
 		Assert.Equal("1", TextAt("HUD/PlayerStatsMenu/lifetimeTaps"));
 
 		Run("tap Facebook FacebookManager.LoginFromFarmersDialog", "wait 2", "tap HUD/GiftingManager GiftingManager.OpenAllGifts", "wait 3");
-		Assert.Equal(3, Player.LifeTimeGiftsOpened);
-		Assert.Equal("3", TextAt("HUD/PlayerStatsMenu/giftsOpened"));
+		Assert.Equal(2, Player.LifeTimeGiftsOpened);
+		Assert.Equal("2", TextAt("HUD/PlayerStatsMenu/giftsOpened"));
 	}
 
 	[Fact]
