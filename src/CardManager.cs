@@ -58,7 +58,6 @@ public class CardManager : MonoBehaviour
     void showPieces()
     {
         Transform mask = transform.Find("fgMask");
-        if (mask == null) return;
 
         int largestGrid = CardLevelExt.AllLevels.Max(level => gacha.cardGridMaxAmount(level));
         for (int position = 0; position < largestGrid; position++)

@@ -53,7 +53,7 @@ public class CashUpgradeItemMgr : MonoBehaviour {
 	}
 
 	public void Buy() {
-		if (Item == null || !ItemBuyable.Value) {
+		if (!ItemBuyable.Value) {
 			return;
 		}
 		if (m_seedItem) {

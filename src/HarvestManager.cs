@@ -87,14 +87,6 @@ public class HarvestManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves the harvest event without harvesting; the tractor stays working.
-    /// </summary>
-    public void CancelHarvestEvent()
-    {
-        HarvestEventOnGoing.Value = false;
-    }
-
-    /// <summary>
     /// After the reload that a harvest makes: the tractor is broken by the harvest, and the end
     /// event shows the seeds now owned and the profit multiplier they give.
     /// </summary>
@@ -105,10 +97,5 @@ public class HarvestManager : MonoBehaviour
         HarvestEndEvent.SetActive(true);
         var seeds = game.Player.PrestigePoints.Value;
         PostEventUIAnim.Show(seeds, game.PrestigeMultiplier(seeds));
-    }
-
-    public void CloseHarvestEndEvent()
-    {
-        HarvestEndEvent.SetActive(false);
     }
 }

@@ -123,9 +123,7 @@ public class PlotManager : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		if (game != null && game.UnlockedPlots != null) {
-			game.UnlockedPlots.Remove(this);
-		}
+		game.UnlockedPlots.Remove(this);
 	}
 
 	/// <summary>

@@ -199,16 +199,6 @@ public class UIManager : MonoBehaviour
         PayDayButton.SetActive(isOn && player.PayDayTimer.Value >= 0);
     }
 
-    public void ToggleSounds()
-    {
-        player.SoundsOn.Value = !player.SoundsOn.Value;
-    }
-
-    public void ToggleMusic()
-    {
-        player.MusicOn.Value = !player.MusicOn.Value;
-    }
-
     #endregion
 
     #region Menus

@@ -39,7 +39,7 @@ public class UpgradeDelegate {
 		UpgradeItem cheapest = notOwned().FirstOrDefault();
 		QuickUpgradeItem.SetActive(cheapest != null);
 		CashUpgradeItemMgr mgr = QuickUpgradeItem.GetComponent<CashUpgradeItemMgr>();
-		if (cheapest != null && mgr != null) {
+		if (cheapest != null) {
 			mgr.Setup(cheapest);
 		}
 	}
@@ -74,10 +74,7 @@ public class UpgradeDelegate {
 		Transform container = UpgradeContainer.transform;
 		var mgrs = new List<CashUpgradeItemMgr>();
 		for (int i = 0; i < container.childCount; i++) {
-			CashUpgradeItemMgr mgr = container.GetChild(i).GetComponent<CashUpgradeItemMgr>();
-			if (mgr != null) {
-				mgrs.Add(mgr);
-			}
+			mgrs.Add(container.GetChild(i).GetComponent<CashUpgradeItemMgr>());
 		}
 		return mgrs;
 	}

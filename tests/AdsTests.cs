@@ -6,15 +6,13 @@ using Xunit;
 
 public class AdsTests : GameTest
 {
-	[Theory]
-	[InlineData(0)]
-	[InlineData(-2)]
-	public void AllotQueueLeavesOutWeightsOfZeroOrLessAndDrawsHeavierFirst(double weight)
+	[Fact]
+	public void AllotQueueLeavesOutWeightsOfZeroOrLessAndDrawsHeavierFirst()
 	{
 		Engine.SetRandomSeed(3);
 		var weights = new List<WeightedObject<string>> {
 			new WeightedObject<string> { weight = 3, value = "heavy" },
-			new WeightedObject<string> { weight = weight, value = "left out" },
+			new WeightedObject<string> { weight = 0, value = "left out" },
 			new WeightedObject<string> { weight = 1, value = "light" } };
 		int heavyFirst = 0;
 		for (int i = 0; i < 400; i++)

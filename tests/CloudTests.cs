@@ -77,34 +77,21 @@ public class CloudTests : GameTest, IDisposable
 		return b;
 	}
 
-	[Fact]
-	public void PauseSavesToTheCloudAndKeepingCloudProgressOnAnotherDeviceReloadsIt()
-	{
-		string b = ConflictOnDeviceB();
-		Assert.True(SyncMenuShown);
-		Assert.True(Find<CloudSyncPopupManager>().ReadyToSync.activeSelf);
-		Assert.Equal("Level 01", Find<CloudSyncPopupManager>().LocalXp.text);
-
-		Run("tap HUD/CloudSyncMenu CloudSyncPopupManager.UseCloudProgress", "tap HUD/CloudSyncMenu CloudSyncPopupManager.ConfirmCloudProgress");
-		Host.Wait(3);
-		Assert.Equal(42, Player.Gems.Value.ToInt());
-		Assert.Equal(b, Player.originatorId);
-		Assert.False(SyncMenuShown);
-		Assert.Equal(b, (string)Cloud()["OriginatorId"]);
-	}
-
 	[Theory]
 	[InlineData("Local", 7, "7e0")]
 	[InlineData("Cloud", 42, "4.2e1")]
 	public void TheConflictChoiceDecidesTheProgressAndAPlainSaveNeverOverwritesAnotherDevice(string keep, int gems, string savedGems)
 	{
 		string b = ConflictOnDeviceB();
+		Assert.True(SyncMenuShown && Find<CloudSyncPopupManager>().ReadyToSync.activeSelf);
+		Assert.Equal("Level 01", Find<CloudSyncPopupManager>().LocalXp.text);
 		Assert.NotEqual(b, (string)Cloud()["OriginatorId"]);
 		Flurry.Events.Clear();
 
 		Run("tap HUD/CloudSyncMenu CloudSyncPopupManager.Use" + keep + "Progress", "tap HUD/CloudSyncMenu CloudSyncPopupManager.Confirm" + keep + "Progress");
 		Host.Wait(3);
 		Assert.Equal(gems, Player.Gems.Value.ToInt());
+		Assert.Equal(b, Player.originatorId);
 		Assert.Equal(savedGems, (string)Cloud()["Body"]["Gems"]);
 		Assert.Equal(b, (string)Cloud()["OriginatorId"]);
 		Assert.Equal(keep.ToUpper(), Flurry.Events.Single(e => e.Name == "Sync_Conflict").Parameters["LoadedFrom"]);

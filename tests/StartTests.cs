@@ -7,7 +7,7 @@ using Xunit;
 public class StartTests : GameTest
 {
 	[Fact]
-	public void NewPlayerStartsSavesOnPauseAndLoadsOnNextStart()
+	public void NewPlayerStartsSavesOnPauseAndQuitAndLoadsOnNextStart()
 	{
 		Start();
 		Assert.Equal(9, Game.Plots.Count);
@@ -15,22 +15,11 @@ public class StartTests : GameTest
 		Player.Gems.Value = 42;
 		Run("pause");
 		Assert.True(File.Exists(Path.Combine(DataPath, "saveGame.idl")));
+		Run("resume", "tap HUD UIManager.OpenDebugMenu", "tap menus/debugMenu DebugMenuManager.UnlockAll", "wait 1", "quit");
 
 		Start();
 		Assert.Equal(42, Player.Gems.Value.ToInt());
 		Assert.Equal(2, Player.SessionNumber.Value);
-	}
-
-	[Fact]
-	public void QuitSavesAndTheReturningPlayerLoadsTheirs()
-	{
-		Start();
-		Run("tap HUD UIManager.OpenDebugMenu", "tap menus/debugMenu DebugMenuManager.UnlockAll", "wait 1");
-		Player.Money.Value = 1234;
-		Run("quit");
-
-		Start();
-		Assert.Equal(1234, Player.Money.Value.ToInt());
 		Assert.False(Player.FarmState["Carrots"].Locked.Value);
 		Assert.Contains("Unlock the cows", Screen);
 	}
@@ -98,16 +87,16 @@ public class StartTests : GameTest
 	}
 
 	[Theory]
-	[InlineData("garbage", true)]    // a broken save falls back to the backup
-	[InlineData("garbage", false)]   // with no readable backup either, a new player starts
-	public void ABrokenSaveLoadsTheBackupOrStartsANewPlayer(string broken, bool backup)
+	[InlineData(true)]    // a broken save falls back to the backup
+	[InlineData(false)]   // with no readable backup either, a new player starts
+	public void ABrokenSaveLoadsTheBackupOrStartsANewPlayer(bool backup)
 	{
 		Start();
 		Player.Gems.Value = 9;
 		Run("pause");
 		File.Copy(Path.Combine(DataPath, "saveGame.idl"), Path.Combine(DataPath, "saveGameBak.idl"), true);
-		if (!backup) File.WriteAllText(Path.Combine(DataPath, "saveGameBak.idl"), broken);
-		File.WriteAllText(Path.Combine(DataPath, "saveGame.idl"), broken);
+		if (!backup) File.WriteAllText(Path.Combine(DataPath, "saveGameBak.idl"), "garbage");
+		File.WriteAllText(Path.Combine(DataPath, "saveGame.idl"), "garbage");
 
 		Start();
 		Assert.Equal(backup ? 9 : 0, Player.Gems.Value.ToInt());

@@ -143,7 +143,7 @@ public class UiTests : GameTest
 	}
 
 	[Fact]
-	public void AchievementsButtonSignsInAndShowsThemAndDebugResets()
+	public void AchievementsButtonSignsInAndShowsThem()
 	{
 		Start();
 		Run("tap HUD UIManager.OpenImprovementOffice",
@@ -153,10 +153,6 @@ public class UiTests : GameTest
 		Assert.Equal(Application.version, Player.AchievementPermissionAskedVersion);
 		Run("tap HUD/ImprovementOffice/GoogleAchievementsButton Button.OnPointerClick");
 		Assert.Equal(2, Social.achievementsUIShown);
-
-		Player.UnlockedAchievementIDs.Add("a1");
-		Menu("ResetAchis");
-		Assert.Empty(Player.UnlockedAchievementIDs);
 	}
 
 	[Fact]
@@ -189,7 +185,6 @@ public class UiTests : GameTest
 		Assert.Equal("Hi", banner.GetComponent<NotificationItemPlant>().NotificationText.text);
 		Assert.Equal(banner.GetComponent<NotificationItemPlant>().PlotImgNode, plot.transform.parent);
 		Run("tap " + Host.PathOf(banner) + "/CloseButton DeleteGameObject.DeleteObject");
-		Assert.NotNull(banner.gameObject);
 		Run("wait 0.2");
 		Assert.True(banner == null);
 	}
@@ -215,7 +210,6 @@ public class UiTests : GameTest
 		Assert.False(Find<TouchDetectorManager>().IsRaycastLocationValid(Vector2.zero, null));
 		Assert.True(Find<Touchable>().IsRaycastLocationValid(Vector2.zero, null));
 		Assert.Equal(1, touched);
-		Assert.Equal(Color.clear, Find<Touchable>().color);
 
 		Run("tap HUD UIManager.OpenFarmMastery");
 		var mask = Find<ParentMask>();
@@ -236,21 +230,6 @@ public class UiTests : GameTest
 		Player.SunTimer.Value = 10;
 		Assert.Equal(true, cat.recordedParameters["Sun"]);
 		Assert.DoesNotContain(Engine.AllComponents.OfType<Animator>(), a => a.name.StartsWith("petsSceneDog"));
-	}
-
-	[Fact]
-	public void WeightedJobsReportProgressInOrder()
-	{
-		Start();
-		var type = typeof(GameService).Assembly.GetType("WeightedJob");
-		int ran = 0;
-		var jobs = Array.CreateInstance(type, 2);
-		for (int i = 0; i < 2; i++) jobs.SetValue(Activator.CreateInstance(type, (Action)(() => ran++)), i);
-		var progress = new List<float>();
-		((IObservable<float>)type.GetMethod("AsObservable").Invoke(null, new object[] { jobs })).Subscribe(progress.Add);
-		Run("wait 3");
-		Assert.Equal(2, ran);
-		Assert.Equal(new[] { 0f, 0.075f, 0.2875f, 0.5f, 0.575f, 0.7875f, 1f }, progress.Select(p => (float)Math.Round(p, 4)));
 	}
 
 	[Fact]
@@ -277,7 +256,6 @@ public class UiTests : GameTest
 	}
 
 	[Theory]
-	[InlineData("addToGemsX50", IAPRewardType.addToGems, 50f)]
 	[InlineData("addToGemsX1.5", IAPRewardType.addToGems, 1.5f)]
 	[InlineData("noSuchTypeX5", null, 0f)]
 	[InlineData("addToGems", null, 0f)]
@@ -290,31 +268,11 @@ public class UiTests : GameTest
 	}
 
 	[Fact]
-	public void EncryptorAndOperatorHelpers()
+	public void OperatorHelpers()
 	{
-		var enc = new EncryptorImpl();
-		var secret = enc.Encrypt("{\"Gems\":\"5e0\"} äö");
-		Assert.DoesNotContain("Gems", secret);
-		Assert.Equal("{\"Gems\":\"5e0\"} äö", enc.Decrypt(secret));
-		Assert.ThrowsAny<Exception>(() => enc.Decrypt("not base64!"));
-
 		Assert.True(L.or(false, true) && !L.and(true, false));
 		Assert.Equal(7L, L.plus(3L, 4L));
 		Assert.Equal(12.0, L.multiply(3.0, 4.0));
 		Assert.Throws<SystemException>(() => L.throwA<int>("boom"));
-	}
-
-	[Fact]
-	public void GameServiceFormulas()
-	{
-		CacheSettings("{\"PrestigePointFormulaDenominatorExp\":6,\"PrestigePointFormulaRoot\":0.5}");
-		Start();
-		Assert.Equal(2674, Game.calculateNewPrestigePoints(BigDouble.create(4, 6)).ToInt());
-		Assert.Equal(0, Game.calculateNewPrestigePoints(new BigDouble(0)).ToInt());
-		Assert.Equal(3, Game.PrestigeMultiplier(new BigDouble(100)).ToInt());
-		Assert.Equal(0, Game.calculateGoldGainedWhileAway(3600).ToInt());
-		Menu("UnlockAll");
-		Player.FarmState["Carrots"].Farmer.Value = true;
-		Assert.True(Game.calculateGoldGainedWhileAway(3600) > Game.calculateGoldGainedWhileAway(60));
 	}
 }

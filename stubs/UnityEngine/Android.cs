@@ -13,7 +13,7 @@ namespace UnityEngine
 			object result = null;
 			if (typeof(T) == typeof(AndroidJavaObject)) result = new AndroidJavaObject(member == "currentActivity" ? "android.app.Activity" : className + "." + member);
 			else if (member == "getString" && args.Length > 1 && (args[1] as string) == "android_id") result = SystemInfo.deviceUniqueIdentifier.Substring(0, 16);
-			else if (typeof(T) == typeof(string)) result = member == "MODEL" ? SystemInfo.deviceModel : "";
+			else if (typeof(T) == typeof(string)) result = "";
 			else Debug.Log("Device: " + className + "." + member + " answers default");
 			return result == null ? default(T) : (T)result;
 		}
