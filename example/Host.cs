@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Host
@@ -40,6 +41,13 @@ public static class Host
 				var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
 				Engine.KeyUp(key); Wait(FrameSeconds);
 				break;
+			case "touch":
+			case "untouch":
+				InputManager.instance.touches.Clear();
+				if (words[0] == "touch") InputManager.instance.touches.Add(new NativeTouch(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
+				Wait(FrameSeconds);
+				break;
+			case "hold": Hold(words[1], float.Parse(words[2], CultureInfo.InvariantCulture)); break;
 			case "screen": foreach (var l in Screen()) Console.WriteLine(l); break;
 			case "quit":
 				if (!Paused) { Paused = true; Engine.Pause(true); }
@@ -60,11 +68,11 @@ public static class Host
 		for (int i = (int)Math.Round(seconds / FrameSeconds); i > 0; i--) { Engine.WaitForRequests(); Engine.Frame(FrameSeconds); }
 	}
 
-	/// <summary>Every active Text and InputField with its object path: what the player sees.</summary>
+	/// <summary>Every active Text and InputField with its object path, and what GUI.Box shows: what the player sees.</summary>
 	public static List<string> Screen()
 	{
 		return Engine.AllComponents.Where(c => (c is Text || c is InputField) && c.gameObject.activeInHierarchy)
-			.Select(c => PathOf(c.transform) + ": " + (c is Text t ? t.text : ((InputField)c).text)).ToList();
+			.Select(c => PathOf(c.transform) + ": " + (c is Text t ? t.text : ((InputField)c).text)).Concat(Engine.GUIBoxes.Select(b => "GUI.Box: " + b)).ToList();
 	}
 
 	public static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
@@ -111,6 +119,16 @@ public static class Host
 			: p.HasDefaultValue ? p.DefaultValue : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
 		try { method.Invoke(comp, args); }
 		catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+	}
+
+	/// <summary>The player presses the object down, holds it while game time passes and lets go: pointer down and up reach every handler on it.</summary>
+	public static void Hold(string path, float seconds)
+	{
+		var go = Find(path);
+		if (go == null || !go.activeInHierarchy) { Console.WriteLine("hold: " + path + " is not shown"); return; }
+		foreach (var h in go.GetComponents<Component>().OfType<IPointerDownHandler>().ToList()) h.OnPointerDown(new PointerEventData(EventSystem.current));
+		Wait(seconds);
+		foreach (var h in go.GetComponents<Component>().OfType<IPointerUpHandler>().ToList()) h.OnPointerUp(new PointerEventData(EventSystem.current));
 	}
 
 	static bool IsA(Type t, string name)

@@ -28,15 +28,16 @@ public class AdsTests : GameTest
 	public void WelcomeDoubleIsCappedToOneAdADayOtherPlacementsAreNot()
 	{
 		Start();
-		Run("wait 2");
+		Run("wait 2", "tap HUD UIManager.OpenWelcomeBackPopUp");
 		var welcome = Find<WelcomeBackManager>();
 		var caps = Service<FrequencyCaps>();
 		Assert.True(welcome.DoubleButton.activeSelf);
 		Assert.False(welcome.FarmAwayButton.activeSelf);
 
-		Run("tap HUD/WelcomeBackManager WelcomeBackManager.DoubleButtonClicked", "wait 2");
+		Run("tap HUD/WelcomeBackPopup/DoubleButton Button.OnPointerClick", "wait 2");
 		Assert.False(welcome.DoubleButton.activeSelf);
 		Assert.True(welcome.FarmAwayButton.activeSelf);
+		Run("tap HUD/WelcomeBackPopup/DoubleButton Button.OnPointerClick", "wait 2");   // hidden: no second welcome ad
 
 		Run("tap GameManager GameManager.ShowSunAd", "wait 2", "tap GameManager GameManager.ShowSunAd", "wait 2");
 		bool sunEnabled = false;

@@ -81,6 +81,18 @@ public class FarmTests : GameTest
 	}
 
 	[Fact]
+	public void HoldingTheAddStackButtonBuysStacksUntilTheMoneyRunsOut()
+	{
+		Start();
+		Unlock("Carrots");
+		Player.Money.Value = 50;
+		Run("hold " + Panel + "/m_addStackButton 3");
+		Assert.Equal(10f, Plot("Carrots").State.ProductionAmount.Value); // 4 + 4.28 + ... + 6.87 paid, 7.35 not affordable
+		Assert.Equal("7.35", TextAt(Panel + "/m_addToStackPrice"));
+		Assert.Equal(2.088035, D(Player.Money.Value), 6);
+	}
+
+	[Fact]
 	public void ALockedPlotUnlocksWithTheChosenCropWhenPaid()
 	{
 		Start();

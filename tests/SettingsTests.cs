@@ -53,16 +53,14 @@ public class SettingsTests : GameTest
 	{
 		Start();
 		Run("tap HUD UIManager.OpenDebugMenu");
-		Find<DebugMenuManager>().LanguageDropdown.value = 2;
-		Run("tap menus/debugMenu DebugMenuManager.LanguageDropDownChanged", "wait 1");
+		Run("tap menus/debugMenu/LanguageDropdown Dropdown.set_value 2", "wait 1");
 		Assert.Equal("Arabic", Player.Language);
 		var text = TextAt("HUD/TutorialGoal/TutorialGoalText");
 		Assert.Equal(ArabicFixer.Fix("افتح الجزر", true, true), text);
 		Assert.True(text.All(c => c == ' ' || c >= '\uFE70'));
 
 		Run("tap HUD UIManager.OpenDebugMenu");
-		Find<DebugMenuManager>().LanguageDropdown.value = 3;
-		Run("tap menus/debugMenu DebugMenuManager.LanguageDropDownChanged", "wait 1");
+		Run("tap menus/debugMenu/LanguageDropdown Dropdown.set_value 3", "wait 1");
 		Assert.Null(Player.Language);
 		Assert.Equal("Unlock the carrots", TextAt("HUD/TutorialGoal/TutorialGoalText"));
 	}

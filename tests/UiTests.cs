@@ -4,9 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Big;
-using UniRx.Triggers;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -122,24 +120,18 @@ public class UiTests : GameTest
 	{
 		Start();
 		var menu = Find<UIManager>().UpgradeMenu;
-		Run("tap HUD UIManager.CloseUpgradeMenu");
-		var touches = InputManager.instance.touches;
+		Run("tap HUD UIManager.CloseUpgradeMenu", "touch 0.5 1");
 		try
 		{
-			touches.Add(new NativeTouch(0.5f, 1f));
-			Run("wait 0.2");
 			Assert.False(menu.activeSelf);   // a light press
-			touches.Add(new NativeTouch(0.8f, 1f));
-			Run("wait 0.2");
+			Run("touch 0.8 1");
 			Assert.True(menu.activeSelf);
-			touches.RemoveAt(1);
-			Run("wait 0.2");
-			Assert.True(menu.activeSelf);    // one touch still down
-			touches.Clear();
-			Run("wait 0.2");
+			Run("touch 0.5 1");
+			Assert.True(menu.activeSelf);    // the touch is still down
+			Run("untouch");
 			Assert.False(menu.activeSelf);
 		}
-		finally { touches.Clear(); }
+		finally { Run("untouch"); }
 	}
 
 	[Fact]
@@ -184,7 +176,7 @@ public class UiTests : GameTest
 		banner.GetComponent<NotificationItemPlant>().SetupNotification("Hi", null, plot);
 		Assert.Equal("Hi", banner.GetComponent<NotificationItemPlant>().NotificationText.text);
 		Assert.Equal(banner.GetComponent<NotificationItemPlant>().PlotImgNode, plot.transform.parent);
-		Run("tap " + Host.PathOf(banner) + "/CloseButton DeleteGameObject.DeleteObject");
+		Run("tap " + Host.PathOf(banner) + "/CloseButton Button.OnPointerClick");
 		Run("wait 0.2");
 		Assert.True(banner == null);
 	}
@@ -194,11 +186,8 @@ public class UiTests : GameTest
 	{
 		Start();
 		var amounts = new List<long>();
-		var hold = Host.Find("HUD/UpgradeMenu/HoldButton");
-		hold.GetComponent<ButtonHold>().OnHold.AddListener(amounts.Add);
-		((IPointerDownHandler)hold.GetComponent<ObservablePointerDownTrigger>()).OnPointerDown(null);
-		Run("wait 1");
-		((IPointerUpHandler)hold.GetComponent<ObservablePointerUpTrigger>()).OnPointerUp(null);
+		Host.Find("HUD/UpgradeMenu/HoldButton").GetComponent<ButtonHold>().OnHold.AddListener(amounts.Add);
+		Run("hold HUD/UpgradeMenu/HoldButton 1");
 		int held = amounts.Count;
 		Run("wait 1");
 		Assert.True(held > 1 && amounts.Last() == held);
@@ -230,6 +219,14 @@ public class UiTests : GameTest
 		Player.SunTimer.Value = 10;
 		Assert.Equal(true, cat.recordedParameters["Sun"]);
 		Assert.DoesNotContain(Engine.AllComponents.OfType<Animator>(), a => a.name.StartsWith("petsSceneDog"));
+	}
+
+	[Fact]
+	public void TheFirstExceptionShowsOnScreen()
+	{
+		Start();
+		Run("tap HUD UIManager.OpenDebugMenu", "tap menus/debugMenu DebugMenuManager.ManualSave", "wait 0.1");
+		Assert.Contains("GUI.Box: ", Screen);
 	}
 
 	[Fact]

@@ -29,6 +29,8 @@ namespace UnityEngine
 
 		/// <summary>Root objects of the scene (DontDestroyOnLoad ones too; prefabs not).</summary>
 		public static IEnumerable<GameObject> Objects { get { return SceneObjects().Where(g => g.transform.parent == null).ToList(); } }
+		/// <summary>The texts of the boxes that the last frame's OnGUI drew.</summary>
+		public static IEnumerable<string> GUIBoxes { get { return GUI.boxes.ToList(); } }
 		/// <summary>Every component of every scene object, active or not.</summary>
 		public static IEnumerable<Component> AllComponents { get { return SceneObjects().SelectMany(g => g.components).ToList(); } }
 
@@ -48,7 +50,7 @@ namespace UnityEngine
 			foreach (var mb in Ordered(wake)) Wake(mb);
 		}
 
-		/// <summary>One frame: clock, Starts, FrameStarted, Update, Invokes, coroutines, LateUpdate, end of frame, Destroy, scene load.</summary>
+		/// <summary>One frame: clock, Starts, FrameStarted, Update, Invokes, coroutines, LateUpdate, OnGUI, end of frame, Destroy, scene load.</summary>
 		public static void Frame(float deltaTime)
 		{
 			Time.Advance(deltaTime, true);
@@ -58,6 +60,8 @@ namespace UnityEngine
 			RunInvokes();
 			StepCoroutines(false);
 			CallAll("LateUpdate");
+			GUI.boxes.Clear();
+			CallAll("OnGUI");
 			StepCoroutines(true);
 			ProcessDestroy();
 			keysUp.Clear();

@@ -1,4 +1,4 @@
-// Engine stand-in: immediate-mode GUI (no screen here: nothing is drawn, no button is pressed)
+// Engine stand-in: immediate-mode GUI (no screen here: the boxes of the last OnGUI pass are kept as text, no button is pressed)
 namespace UnityEngine
 {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
@@ -20,6 +20,8 @@ namespace UnityEngine
 		public static Color backgroundColor { get; set; } = Color.white;
 		public static Color contentColor { get; set; } = Color.white;
 
-		public static void Box(Rect position, string text) { }
+		internal static readonly System.Collections.Generic.List<string> boxes = new System.Collections.Generic.List<string>();
+
+		public static void Box(Rect position, string text) { boxes.Add(text); }
 	}
 }
