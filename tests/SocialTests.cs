@@ -72,7 +72,7 @@ public class SocialTests : GameTest
 		Host.Wait(3);
 		Assert.Equal(2, Player.LifeTimeGiftsOpened);
 		// Open-all leaves the developer's gift, which its own button opens.
-		Run("tap " + Host.PathOf(Gifting.ReceiveItems.Single(i => i.Gift.FromID == "mole").transform) + " GiftMenuItem.OpenSingleGift");
+		Run("tap " + Host.PathOf(Gifting.ReceiveItems.Single(i => i.Gift.FromID == "mole").transform) + " Button.OnPointerClick");
 		Host.Wait(1);
 		Assert.Equal(3, Player.LifeTimeGiftsOpened);
 		Assert.Equal(5 * rewards.Count(r => r == IAPRewardType.addToGems), Player.Gems.Value.ToInt());
