@@ -51,6 +51,7 @@ public static class Host
 			case "screen": foreach (var l in Screen()) Console.WriteLine(l); break;
 			case "quit":
 				if (!Paused) { Paused = true; Engine.Pause(true); }
+				Engine.WaitForRequests();
 				Engine.Quit();
 				Application.Quit();
 				Quit = true;

@@ -122,4 +122,25 @@ public class CloudTests : GameTest, IDisposable
 		Assert.Equal(42, Player.Gems.Value.ToInt());
 		Assert.Equal(b, Player.originatorId);
 	}
+
+	[Fact]
+	public void AKeptLoginSyncsAtTheNextStartAfterAnotherDeviceQuitAtOnceAndOneDroppedItsConnection()
+	{
+		Device("A");
+		Run("quit");
+		Device("B");
+		Run("quit");
+		// A device that closes with its save in flight: the connection drops before the answer.
+		var at = new Uri(url);
+		using (var gone = new TcpClient(at.Host, at.Port))
+		{
+			gone.GetStream().Write(Encoding.ASCII.GetBytes("POST " + new Uri(Slot).AbsolutePath + " HTTP/1.1\r\nHost: " + at.Authority + "\r\nContent-Length: 99\r\n\r\n{"));
+			System.Threading.Thread.Sleep(500);
+			gone.LingerState = new LingerOption(true, 0);
+		}
+
+		Start(dataPath: Path.Combine(DataPath, "B"));
+		Host.Wait(3);
+		Assert.True(SyncMenuShown && Find<CloudSyncPopupManager>().ReadyToSync.activeSelf);
+	}
 }

@@ -14,10 +14,11 @@ public abstract class GameTest : IDisposable
 {
 	protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "farm-tests", Guid.NewGuid().ToString("N"));
 
-	/// <summary>A fresh engine and stand-ins, then the Main scene built, started and one second run.</summary>
+	/// <summary>A fresh engine and stand-ins (a device in English), then the Main scene built, started and one second run.</summary>
 	protected void Start(int seed = 1, string dataPath = null)
 	{
 		Engine.Reset();
+		Engine.SystemLanguage = SystemLanguage.English;
 		Engine.PersistentDataPath = dataPath ?? DataPath;
 		Engine.SetRandomSeed(seed);
 		StandInGraph.Reset();

@@ -41,8 +41,16 @@ class Program
             byte[] bytes = Encoding.UTF8.GetBytes(body);
             context.Response.StatusCode = status;
             context.Response.ContentType = status == 200 ? "application/json" : "text/plain";
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            try
+            {
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+            catch (HttpListenerException e)
+            {
+                // The device went away before its answer (a game closed with a request in flight); the next one is served.
+                Console.WriteLine("answer not delivered: " + e.Message);
+            }
         }
     }
 

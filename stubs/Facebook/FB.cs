@@ -1,6 +1,7 @@
-// Sign-in service stand-in of the Facebook SDK: login succeeds as the local stand-in user; Graph calls and dialogs answer from StandInGraph, one frame later.
+// Sign-in service stand-in of the Facebook SDK: Init completes at once; login succeeds as the local stand-in user and is kept in the data folder until LogOut; Graph calls and dialogs answer from StandInGraph, one frame later.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -16,24 +17,28 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        public static bool IsInitialized { get; private set; }
+        public static bool IsInitialized { get; internal set; }
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
+        static string LoginFile { get { return Path.Combine(Application.persistentDataPath, "facebook-login"); } }
 
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity)
         {
             IsInitialized = true;
-            Later(() => { if (onInitComplete != null) onInitComplete(); });
+            if (File.Exists(LoginFile)) AccessToken.CurrentAccessToken = new AccessToken(StandInGraph.UserId, StandInGraph.Token);
+            if (onInitComplete != null) onInitComplete();
         }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             AccessToken.CurrentAccessToken = new AccessToken(StandInGraph.UserId, StandInGraph.Token);
+            File.WriteAllText(LoginFile, StandInGraph.UserId);
             Answer(callback, Json("user_id", StandInGraph.UserId, "access_token", StandInGraph.Token), null);
         }
 
         public static void LogOut()
         {
             AccessToken.CurrentAccessToken = null;
+            File.Delete(LoginFile);
         }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)

@@ -15,10 +15,14 @@ namespace Facebook.Unity
         static List<Dictionary<string, object>> requests;
         static long nextRequest;
 
-        // Reads the seed again and logs out: the state of a device that never signed in.
+        // Reads the seed again, logs out and un-initializes: a device started afresh (a login kept in its data folder comes back at FB.Init).
         public static void Reset()
         {
-            if (user != null) FB.Generation++;
+            if (user != null)
+            {
+                FB.Generation++;
+                FB.IsInitialized = false;
+            }
             string folder = Path.Combine(AppContext.BaseDirectory, "Facebook");
             var seed = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(folder, "graph-seed.json")));
             user = (Dictionary<string, object>)seed["user"];
@@ -56,18 +60,11 @@ namespace Facebook.Unity
             return request;
         }
 
-        // Answers a Graph query: "/me" or "/<id>" with ?fields=..., "/me/apprequests", DELETE "/<request id>".
+        // Answers a Graph query: "/me" or "/<id>" (the stored fields, whatever ?fields= asks), "/me/apprequests", DELETE "/<request id>".
         internal static string Call(string query, HttpMethod method, out string error)
         {
             Ensure();
-            int q = query.IndexOf('?');
-            string path = (q < 0 ? query : query.Substring(0, q)).Trim('/');
-            string fields = "id,name";
-            if (q >= 0)
-            {
-                foreach (string pair in query.Substring(q + 1).Split('&'))
-                    if (pair.StartsWith("fields=")) fields = Uri.UnescapeDataString(pair.Substring(7));
-            }
+            string path = query.Split('?')[0].Trim('/');
             if (path == "me" || path.StartsWith("me/")) path = UserId + path.Substring(2);
 
             object answer = null;
@@ -84,7 +81,7 @@ namespace Facebook.Unity
             else
             {
                 Dictionary<string, object> person = Person(path);
-                if (person != null) answer = Node(person, fields);
+                if (person != null) answer = Node(person);
             }
 
             if (answer == null)
@@ -117,61 +114,14 @@ namespace Facebook.Unity
             return result;
         }
 
-        // The requested fields of a person; the user's "friends" edge lists the friends who play.
-        static Dictionary<string, object> Node(Dictionary<string, object> person, string fields)
+        // The stored fields of a person with a picture; the user's "friends" edge lists the friends who play.
+        static Dictionary<string, object> Node(Dictionary<string, object> person)
         {
-            var node = new Dictionary<string, object>();
-            foreach (string field in TopLevel(fields))
-            {
-                string name = field.Split('.', '(')[0];
-                object value;
-                if (name == "picture")
-                {
-                    node[name] = new Dictionary<string, object> {
-                        { "data", new Dictionary<string, object> { { "url", PictureUrl }, { "is_silhouette", false } } } };
-                }
-                else if (name == "friends" && person == user)
-                {
-                    node[name] = new Dictionary<string, object> {
-                        { "data", friends.Where(f => (bool)f["installed"]).Select(f => (object)Node(f, SubFields(field))).ToList() },
-                        { "summary", new Dictionary<string, object> { { "total_count", friends.Count } } } };
-                }
-                else if (name != "friends" && person.TryGetValue(name, out value))
-                {
-                    node[name] = value;
-                }
-            }
+            var node = new Dictionary<string, object>(person);
+            node["picture"] = new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", PictureUrl } } } };
+            if (person == user)
+                node["friends"] = new Dictionary<string, object> { { "data", friends.Where(f => (bool)f["installed"]).Select(f => (object)Node(f)).ToList() } };
             return node;
-        }
-
-        static string SubFields(string field)
-        {
-            int at = field.IndexOf(".fields(");
-            if (at < 0) return "id,name";
-            int start = at + 8, depth = 1, i = start;
-            for (; i < field.Length; i++)
-            {
-                if (field[i] == '(') depth++;
-                else if (field[i] == ')' && --depth == 0) break;
-            }
-            return field.Substring(start, i - start);
-        }
-
-        static List<string> TopLevel(string fields)
-        {
-            var parts = new List<string>();
-            int depth = 0, start = 0;
-            for (int i = 0; i <= fields.Length; i++)
-            {
-                if (i == fields.Length || (fields[i] == ',' && depth == 0))
-                {
-                    parts.Add(fields.Substring(start, i - start).Trim());
-                    start = i + 1;
-                }
-                else if (fields[i] == '(') depth++;
-                else if (fields[i] == ')') depth--;
-            }
-            return parts;
         }
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace UnityEngine
@@ -18,7 +19,7 @@ namespace UnityEngine
 		public static event Action<GameObject> Instantiated;
 
 		public static string PersistentDataPath;
-		public static SystemLanguage SystemLanguage = SystemLanguage.English;
+		public static SystemLanguage SystemLanguage = MachineLanguage();
 		internal const string Version = "1.0", BundleIdentifier = "com.example.farm";
 		internal const int ScreenWidth = 1080, ScreenHeight = 1920;
 		internal static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
@@ -104,11 +105,18 @@ namespace UnityEngine
 			live = false;
 			pendingLevel = null;
 			Time.Reset();
-			SystemLanguage = SystemLanguage.English;
+			SystemLanguage = MachineLanguage();
 			keysUp.Clear();
 			Time.timeScale = 1f;
 			AudioListener.pause = false;
 			Social.Reset();
+		}
+
+		/// <summary>The device's language: the machine's locale (LC_ALL / LANG), Unknown when it names none.</summary>
+		static SystemLanguage MachineLanguage()
+		{
+			SystemLanguage language;
+			return Enum.TryParse(new CultureInfo(CultureInfo.CurrentCulture.TwoLetterISOLanguageName).EnglishName, out language) ? language : SystemLanguage.Unknown;
 		}
 
 		internal static void RaiseInstantiated(GameObject clone) { Instantiated?.Invoke(clone); }
