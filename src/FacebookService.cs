@@ -456,6 +456,7 @@ public class FacebookService : Zenject.IInitializable
             if (result.ResultDictionary.ContainsKey("request"))
             {
                 int friendsAdded = 0;
+                int farmersAdded = 0;
                 //id's of friends that will be added as friendfarmers saved in "to"
                 var friendsToSave = GetFriendIDs(result);
 
@@ -467,25 +468,26 @@ public class FacebookService : Zenject.IInitializable
                     if (!game.Player.FriendFarmers.ContainsKey(friend))
                     {
                         LoadFriendFarmerAPI(friend, pm, friendsAdded == friendsToSave.Count - 1);
+                        farmersAdded++;
                     }
                     //if the id has already been serialized it is 
                     //somewhere in the gamedata already. Let's check if it's been added to this plot,
                     // if not we'll add it, if so we'll ignore it
-                    else if (pm != null && pm.State.FriendFarmers.Count < game.settings.MaxFriendFarmersPerPlot)
+                    else if (pm != null && pm.State.FriendFarmers.Count < game.settings.MaxFriendFarmersPerPlot && !pm.State.FriendFarmers.Contains(friend))
                     {
                         game.CheckForPayDayStart();
                         pm.State.FriendFarmers.Add(friend);
+                        farmersAdded++;
                     }
 
 
                 }
 
-                // friendsAdded ends equal to the number of returned ids, including ones that were
-                // not added to the plot.
-                if (friendsAdded > 0)
+                // Only the ids put on the plot are counted.
+                if (farmersAdded > 0)
                 {
                     string whoText = localization.Text("Main.notification.friendFarmerAdded.Text",
-                        friendsAdded, localization.Text(pm.Data.NameKey()));
+                        farmersAdded, localization.Text(pm.Data.NameKey()));
                     game.UI.MakeNotificationBannerObject(whoText);
                 }
             }
@@ -512,6 +514,8 @@ public class FacebookService : Zenject.IInitializable
         {
             if (result.Error != null)
             {
+                // Lets a pending new friend leave NewFriends, so the next one loads.
+                OneNewFriendDataFetched.SetValueAndForceNotify(id);
                 return;
             }
 
@@ -544,10 +548,13 @@ public class FacebookService : Zenject.IInitializable
 
     private void FriendPictureCallback(string url, FriendFarmer f, Texture texture, PlotManager pm, bool refreshGiftingUI = false)
     {
-        // A failed download is retried at once with no limit or delay.
+        // A failed download is retried in 30 seconds.
         if (texture == null)
         {
-            LoadFriendFarmerPictureAPI(url, f, pm, refreshGiftingUI);
+            Observable.Timer(TimeSpan.FromSeconds(30)).Subscribe(_ =>
+            {
+                LoadFriendFarmerPictureAPI(url, f, pm, refreshGiftingUI);
+            }).AddTo(root);
             return;
         }
 
@@ -578,7 +585,7 @@ public class FacebookService : Zenject.IInitializable
         {
             if (result.Error != null)
             {
-                
+                callback.Invoke();
                 return;
             }
 
@@ -600,8 +607,11 @@ public class FacebookService : Zenject.IInitializable
        },
        ex =>
        {
-           // A failed download retries right away and keeps retrying without end.
-           LoadFriendPictureFromFBIDTOFile(id, imgurl, callback);
+           // A failed download is retried in 30 seconds.
+           Observable.Timer(TimeSpan.FromSeconds(30)).Subscribe(_ =>
+           {
+               LoadFriendPictureFromFBIDTOFile(id, imgurl, callback);
+           }).AddTo(root);
        }).AddTo(root);
     }
 
@@ -609,7 +619,10 @@ public class FacebookService : Zenject.IInitializable
     {
         if (texture == null)
         {
-            LoadPictureAPI(url);
+            Observable.Timer(TimeSpan.FromSeconds(30)).Subscribe(_ =>
+            {
+                LoadPictureAPI(url);
+            }).AddTo(root);
             return;
         }
 
@@ -874,8 +887,7 @@ public class FacebookService : Zenject.IInitializable
             // cost a Graph call and a download.
             if (!saveLoad.FileExists(friend.Id + ".png"))
             {
-                // If the Graph lookup returns an error, the callback never runs, so the queue
-                // stalls on that friend.
+                // A Graph lookup error also runs the callback, so the queue goes on.
                 LoadFriendPictureFromFBIDToFileAPI (friend.Id,()=>{
                     queries.OnNext(true);
                 });

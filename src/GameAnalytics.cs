@@ -175,7 +175,7 @@ public class GameAnalytics : IInitializable {
             }).AddTo(root);
 
         game.Player.UnlockedAchievementIDs.ObserveCountChanged()
-            .Where(count => count > 1)
+            .Where(count => count > 0)
             .Select(count => game.Player.UnlockedAchievementIDs[count - 1])
             .Subscribe(id => {
                 analytics.trackEvent("Achievement_Unlocked", new Dictionary<string, string>() {

@@ -320,9 +320,9 @@ public class GameService : IInitializable {
 			
 		if (InputManager.instance != null && InputManager.instance.touches != null && !SunEventOn.Value && !m_hm.HarvestEventOnGoing.Value) {
 			foreach (NativeTouch touch in InputManager.instance.touches) {
-				// Only touches reporting a non-negative maxforce are measured. A press at or above
+				// Only touches reporting a positive maxforce are measured. A press at or above
 				// 75% of the maximum counts as a force press.
-				if (touch.maxforce >= 0) {
+				if (touch.maxforce > 0) {
 					float normForce = touch.force / touch.maxforce;
 					if (normForce >= 0.75f) 
 					{

@@ -105,7 +105,8 @@ public class GiftingManager : MonoBehaviour
         // display new gift count under button on main menu screen
         game.UI.ShowMoleEntryPoint
                 .Where(show => show)
-                .SelectMany(_ => gifting.ReceiveItems.ObserveCountChanged(true))
+                .Select(_ => gifting.ReceiveItems.ObserveCountChanged(true))
+                .Switch()
                 .Subscribe(count =>
                 {
                     // New-mail and idle buttons are exclusive; exactly one is active for any
@@ -422,7 +423,7 @@ public class GiftingManager : MonoBehaviour
     {
         // Ticks are 100 ns; for example 864,000,000,000 ticks give a 24-hour span.
         TimeSpan span = new TimeSpan(timeService.NowTicks() - ff.GiftTimeStamp);
-        Debuggable.debug(this, "Friend " + name + ": Time since last gift sent " + span.ToString());
+        Debuggable.debug(this, "Friend " + ff.Name + ": Time since last gift sent " + span.ToString());
 
 		// A friend is listed only once the cooldown in seconds has passed since the last gift;
 		// debug builds skip the cooldown.

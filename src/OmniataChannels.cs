@@ -37,9 +37,15 @@ public class OmniataChannels : IInitializable {
     }
 
     /// <summary>
-    /// Debug builds use the Android dev key and others the Android live key, on every platform.
+    /// Debug builds use the platform's dev key and others its live key.
     /// </summary>
     public string getOmniataAPIKey(){
+        if (Application.isEditor) {
+            return settings.DebugBuild ? settings.Omniata.ApiKeyEditorDev : settings.Omniata.ApiKeyEditorLive;
+        }
+        if (Application.platform == RuntimePlatform.IPhonePlayer) {
+            return settings.DebugBuild ? settings.Omniata.ApiKeyiOSDev : settings.Omniata.ApiKeyiOSLive;
+        }
         return settings.DebugBuild ? settings.Omniata.ApiKeyAndroidDev : settings.Omniata.ApiKeyAndroidLive;
     }
 }

@@ -33,17 +33,14 @@ public class PlayerGoalItemUpgrade : PlayerGoalItem
         }
         else if (goal.UpgradeCurrency == CurrencyType.Gem)
         {
-            // CombineLatest waits until both streams have emitted, then checks on each new value
-            // from either. A later spend can therefore count again against an earlier gem shop
-            // reward.
+            // Each gem shop reward and each unique piece from a gacha counts once.
             rewards.RewardGiven
                 .TakeUntil(StopTracking)
-                .CombineLatest(game.Spend,
-                    (rg, spend) => 
-                        rg.Source == IncomeType.GemShopPurchase || 
-                        (spend.c == CurrencyType.Gacha && 
-                         spend.spendType == "OpenGacha" &&
-                         spend.spendDetail == "UniquePiece")
+                .Select(rg => rg.Source == IncomeType.GemShopPurchase)
+                .Merge(game.Spend.TakeUntil(StopTracking).Select(spend =>
+                        spend.c == CurrencyType.Gacha && 
+                        spend.spendType == "OpenGacha" &&
+                        spend.spendDetail == "UniquePiece")
                 )
                 .Where(gemUpg => gemUpg)
                 .Subscribe(_ => ProgressCurrentAmount())

@@ -206,6 +206,10 @@ public class UnityMLManager : IInitializable
 
 	private string GetDeviceModel()
 	{
+		if (Application.platform != RuntimePlatform.Android)
+		{
+			return SystemInfo.deviceModel;
+		}
 		AndroidJavaClass build = new AndroidJavaClass("android.os.Build");
 		string manufacturer = build.GetStatic<string>("MANUFACTURER");
 		string model = build.GetStatic<string>("MODEL");

@@ -29,8 +29,8 @@ class WeightedJob
 
     public IObservable<float> weightedJob()
     {
-        // Emits 0, the job's values times Weight, then an unscaled 1, each delayed 10 ms.
-        return Observable.Return((float)0).Delay(TimeSpan.FromMilliseconds(stepSize)).Concat(this.job.Select(p => p * this.Weight).Delay(TimeSpan.FromMilliseconds(stepSize))).Concat(Observable.Return((float)1).Delay(TimeSpan.FromMilliseconds(stepSize)));
+        // Emits 0, the job's values times Weight, then Weight, each delayed 10 ms.
+        return Observable.Return((float)0).Delay(TimeSpan.FromMilliseconds(stepSize)).Concat(this.job.Select(p => p * this.Weight).Delay(TimeSpan.FromMilliseconds(stepSize))).Concat(Observable.Return(this.Weight).Delay(TimeSpan.FromMilliseconds(stepSize)));
     }
 
     public static IObservable<float> AsObservable(IEnumerable<WeightedJob> jobs)
@@ -44,7 +44,7 @@ class WeightedJob
         return jobs.Aggregate(new Tuple<float, IObservable<float>>(0f, Observable.Return(0f)),
         (agg, sj) => new Tuple<float, IObservable<float>>(
             agg.Item1 + sj.Weight,
-            agg.Item2.Concat(sj.weightedJob().Select(p => itemScale * p + agg.Item1 + startStep))
+            agg.Item2.Concat(sj.weightedJob().Select(p => itemScale * p + agg.Item1 + startStep * sj.Weight))
         )).
         Item2.Select(progress => progress / max);
     }

@@ -114,6 +114,8 @@ public class CloudTests : GameTest, IDisposable
 		other["OriginatorId"] = "other device";
 		other["Body"]["originatorId"] = "other device";
 		other["Body"]["Gems"] = "4.2e1";
+		// A friend gone from the Graph, then one whose picture this device lacks.
+		other["Body"]["FriendFarmers"] = JsonNode.Parse("{\"100000000000009\": {\"Id\": \"100000000000009\", \"Name\": \"Sam\"}, \"100000000000004\": {\"Id\": \"100000000000004\", \"Name\": \"Kim\"}}");
 		http.PostAsync(Slot + "?forceSave=true", new StringContent(other.ToJsonString(), Encoding.UTF8)).Result.EnsureSuccessStatusCode();
 
 		Run("resume");
@@ -121,6 +123,7 @@ public class CloudTests : GameTest, IDisposable
 		Assert.False(SyncMenuShown);
 		Assert.Equal(42, Player.Gems.Value.ToInt());
 		Assert.Equal(b, Player.originatorId);
+		Assert.True(File.Exists(Path.Combine(DataPath, "B", "100000000000004.png")));
 	}
 
 	[Fact]

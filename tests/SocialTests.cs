@@ -31,6 +31,9 @@ public class SocialTests : GameTest
 		Host.Wait(1);
 		Assert.Equal("3", TextAt(Panel + "1/Count"));
 		Assert.InRange(Player.PayDayTimer.Value, Game.settings.PayDayTime - 5, Game.settings.PayDayTime);
+		Run("tap " + Panel + "1/AddButton Button.OnPointerClick");
+		Host.Wait(1);
+		Assert.Equal("3", TextAt(Panel + "1/Count"));
 
 		Run("tap Facebook FacebookManager.SendAppInvite", "tap Facebook FacebookManager.Logout");
 		Host.Wait(1);
@@ -169,6 +172,8 @@ public class SocialTests : GameTest
 		Assert.DoesNotContain(Flurry.Events, e => e.Name == "Friend_Invited");
 		Run("tap HUD UIManager.FriendFarmerToggleChanged true", "tap " + Panel + "1/AddButton Button.OnPointerClick", "wait 1");
 		Assert.Equal("FB_Request", Flurry.Events.Single(e => e.Name == "Friend_Invited").Parameters["Invite_Type"]);
+		Player.UnlockedAchievementIDs.Add("first");
+		Assert.Equal("first", Flurry.Events.Single(e => e.Name == "Achievement_Unlocked").Parameters["Achievement_Name"]);
 		Assert.Contains(Flurry.Events, e => e.Name == "Gift_Opened" && e.Parameters["SenderType"] == "FBFriend");
 		Assert.Equal("1", Omniata.Events.Last(e => e.Name == "Gift_Opened").Parameters["Session_Number"]);
 

@@ -27,6 +27,7 @@ namespace UnityEngine
 		public static string version { get { return Engine.Version; } }
 		public static string bundleIdentifier { get { return Engine.BundleIdentifier; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+		public static bool isEditor { get { return false; } }
 		public static SystemLanguage systemLanguage { get { return Engine.SystemLanguage; } }
 		public static bool genuine { get { return false; } }
 		public static bool genuineCheckAvailable { get { return false; } }
