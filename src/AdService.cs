@@ -81,11 +81,11 @@ public class AdService
 		var weights = NetworkWeights.parseLevels();
 		// Ids with no injected provider map to null and are dropped below, so a level can end up
 		// shorter than configured, or empty.
-		var s = from cur in weights
+		var providerLevels = from cur in weights
 				select from weighted in cur
-						let c = providersDict.ContainsKey(weighted.value) ? providersDict[weighted.value] : null
-						select new WeightedObject<AdProvider> { weight = weighted.weight, value = c };
-		var providerWeights = (from cur in s
+						let provider = providersDict.ContainsKey(weighted.value) ? providersDict[weighted.value] : null
+						select new WeightedObject<AdProvider> { weight = weighted.weight, value = provider };
+		var providerWeights = (from cur in providerLevels
 							   select (from weighted in cur
 							   			where weighted.value != null
 							   		select weighted).ToList()).ToArray();
@@ -126,8 +126,8 @@ public class AdService
 		// While nothing is ready, the current queue is re-emitted every 60 seconds to retry
 		// preloading, until some ad becomes ready.
 		var pausedPreloading = AdReady
-			.Where(r => r == false)
-			.Select(_ => Observable.Interval (TimeSpan.FromSeconds(preloadNotAvailableWaitingPeriod)).Select(i => CurrentProviders.Value).TakeUntil(AdReady.Where(r => r == true)))
+			.Where(r => !r)
+			.Select(_ => Observable.Interval (TimeSpan.FromSeconds(preloadNotAvailableWaitingPeriod)).Select(i => CurrentProviders.Value).TakeUntil(AdReady.Where(r => r)))
 			.Switch();
 
 		// Staggered preload: the provider at queue position n waits 7·n seconds, so the third
@@ -148,7 +148,7 @@ public class AdService
 		return Observable.Merge(
 			previousProviders.Select(p => p.AdsReady().AsObservable()).ToObservable().Merge(),
 			provider.AdsReady()
-		).Where(r => r == true);
+		).Where(r => r);
 	}
 
 	void preload(AdProvider provider) {
@@ -163,7 +163,7 @@ public class AdService
 	public IObservable<AdResult> TryToShow (AdPlacement placement)
 	{
 		// The first ready provider in queue order wins.
-		var provider = CurrentProviders.Value.FirstOrDefault (p => p.AdsReady ().Value == true);
+		var provider = CurrentProviders.Value.FirstOrDefault (p => p.AdsReady ().Value);
 		if (provider == null) {
 			return Observable.Return(new AdResult() {
 				network = AdNetwork.None,
@@ -224,8 +224,8 @@ public class WeightState<T> {
 	public void AdWatched() {
 		// Moves up one level per ad and stays on the last level. With 3 levels: 0, 1, 2, 2. Forced
 		// notify re-allots the queue even when the index is unchanged.
-		int shouldRestart = currentIndex.Value >= (weights.Length - 1) ? 0 : 1;
-		currentIndex.SetValueAndForceNotify (currentIndex.Value + shouldRestart);
+		int step = currentIndex.Value >= (weights.Length - 1) ? 0 : 1;
+		currentIndex.SetValueAndForceNotify (currentIndex.Value + step);
 	}
 
 	public List<WeightedObject<T>> CurrentWeights() {

@@ -11,7 +11,6 @@ public class AndroidDeviceID{
 		AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
 		AndroidJavaObject contResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
 		AndroidJavaClass secure = new AndroidJavaClass ("android.provider.Settings$Secure");
-		string ret = secure.CallStatic<string> ("getString", contResolver, "android_id"); 
-		return ret;
+		return secure.CallStatic<string> ("getString", contResolver, "android_id");
 	}
 }

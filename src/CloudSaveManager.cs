@@ -133,8 +133,8 @@ public class CloudSaveManager {
 					JSONObject bodyJson = JSONObject.Create(www.text);
 					long cloudSaveFileVersion = SaveFileVersionFromJSON(bodyJson.asJSONObject("Body"));
 					Debug.Log("LOADED GAME WITH VERSION:" + cloudSaveFileVersion);
-					if (cloudSaveFileVersion > 2L) {
-						throw new SaveFileVersionException("Received too new version: " + cloudSaveFileVersion + ", only support up to " + 2L);
+					if (cloudSaveFileVersion > BaseData.CurrentSaveFileVersion) {
+						throw new SaveFileVersionException("Received too new version: " + cloudSaveFileVersion + ", only support up to " + BaseData.CurrentSaveFileVersion);
 					}
 
 					BaseData game = CloudJSONToBaseData(bodyJson, localData, adjuster);

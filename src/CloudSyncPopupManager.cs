@@ -145,7 +145,7 @@ public class CloudSyncPopupManager : MonoBehaviour
 			SuccessfullySynced.SetActive (true);
 			bool localMatchesCloud = CloudGame.DeviceName == game.Player.DeviceName;
 			cloudSaveManager.SyncConflictResolved (SyncSource.LOCAL, game.PlayerXp.PlayerLevel.Value,
-				new global::PlayerXp (CloudGame, game.PlayerXp.levels).PlayerLevel.Value, localMatchesCloud); 
+				new PlayerXp (CloudGame, game.PlayerXp.levels).PlayerLevel.Value, localMatchesCloud); 
 		}).AddTo(this);
 	}
 	
@@ -161,10 +161,10 @@ public class CloudSyncPopupManager : MonoBehaviour
 			
 			ClosePanels ();
 			SyncFailed.SetActive (true);
-		}).Subscribe ((BaseData g) => {
-			bool localMatchesCloud = g.DeviceName == game.Player.DeviceName;
+		}).Subscribe ((BaseData cloudSave) => {
+			bool localMatchesCloud = cloudSave.DeviceName == game.Player.DeviceName;
 			
-			var modified = cloudSaveManager.FillInLocalBaseData(game.Player, g);
+			var modified = cloudSaveManager.FillInLocalBaseData(game.Player, cloudSave);
 			
 			saveLoad.SaveWithPreadjustedTime (modified, "select_cloud_progress");
 			
@@ -173,7 +173,7 @@ public class CloudSyncPopupManager : MonoBehaviour
 				SyncFailed.SetActive (true);
 			}).Do( _ =>
 				cloudSaveManager.SyncConflictResolved (SyncSource.CLOUD, game.PlayerXp.PlayerLevel.Value, 
-						new global::PlayerXp(CloudGame, game.PlayerXp.levels).PlayerLevel.Value, localMatchesCloud)).
+						new PlayerXp(CloudGame, game.PlayerXp.levels).PlayerLevel.Value, localMatchesCloud)).
 			          Subscribe(_=>
 			          { 
 				FacebookService.friendImagesUnsynced = true;

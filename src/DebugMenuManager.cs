@@ -177,8 +177,8 @@ public class DebugMenuManager : MonoBehaviour
 
     public void toggleFPS()
     {
-        var b = Camera.main.GetComponent<FPSGraphC>();
-        b.enabled = !b.enabled;
+        var fpsGraph = Camera.main.GetComponent<FPSGraphC>();
+        fpsGraph.enabled = !fpsGraph.enabled;
     }
 
     public void toggleSkipGachaSequence()
