@@ -35,7 +35,7 @@ public class EncryptorImpl : Encryptor {
 	}
  
 	public string Decrypt(string toDecrypt) {
-		byte[] toEncryptArray = Convert.FromBase64String(toDecrypt);
+		byte[] toDecryptArray = Convert.FromBase64String(toDecrypt);
 
 		RijndaelManaged rDel = new RijndaelManaged();
 
@@ -44,7 +44,7 @@ public class EncryptorImpl : Encryptor {
 		rDel.Padding = PaddingMode.PKCS7;
 
 		ICryptoTransform cTransform = rDel.CreateDecryptor();
-		byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+		byte[] resultArray = cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
 
 		return UTF8Encoding.UTF8.GetString(resultArray);
 	}

@@ -332,11 +332,11 @@ public class FacebookService : Zenject.IInitializable
         List<string> deserializedfriends = new List<string>();
         for (int i = 0; i < friends.Count; i++)
         {
-            Dictionary<string, object> gameObject = (Dictionary<string, object>)friends[i];
+            Dictionary<string, object> friendData = (Dictionary<string, object>)friends[i];
 
-            if (gameObject.ContainsKey("id"))
+            if (friendData.ContainsKey("id"))
             {
-                string userid = (string)gameObject["id"];
+                string userid = (string)friendData["id"];
 
                 if (game.Player.FriendFarmers.ContainsKey(userid))
                 {
@@ -389,19 +389,17 @@ public class FacebookService : Zenject.IInitializable
 
     public void CallAppRequestAsFriendSelector(string message, string title, PlotManager pm)
     {
-        var mcontent = message;
         var mexcludeIds = string.IsNullOrEmpty(FriendSelectorExcludeIds) ? null : FriendSelectorExcludeIds.Split(',');
 
-        System.Nullable<int> mmaxRecipients = null;
-        var mtitle = title;
+        Nullable<int> mmaxRecipients = null;
 
         FB.AppRequest(
-            message: mcontent,
+            message: message,
             filters: null,
             excludeIds: mexcludeIds,
             maxRecipients: mmaxRecipients,
             data: null,
-            title: mtitle,
+            title: title,
             callback: (IAppRequestResult result) => {
                 
                 if (pm != null)

@@ -169,8 +169,8 @@ public class GachaBoxManager : MonoBehaviour
                 UnopenedBoxes_OfficeButton.SetActive(g.Player.MostPlotsUnlocked.Value >= 9 && boxesAvailable);
                 GachaOpenContainer.SetActive(g.Player.MostPlotsUnlocked.Value >= 9 || boxesAvailable);
                 g.UI.ShowPlotDiscStateOffice.Value = g.Player.MostPlotsUnlocked.Value >= 9 || boxesAvailable;
-                NoMoreBoxesButton.SetActive(!boxesAvailable && !(g.Player.MostPlotsUnlocked.Value < 9));
-                BoxesToOpenButton.SetActive(boxesAvailable && !(g.Player.MostPlotsUnlocked.Value < 9));
+                NoMoreBoxesButton.SetActive(!boxesAvailable && g.Player.MostPlotsUnlocked.Value >= 9);
+                BoxesToOpenButton.SetActive(boxesAvailable && g.Player.MostPlotsUnlocked.Value >= 9);
                 BoxesToOpenBeforeMasteryUnlockedButton.SetActive(boxesAvailable && g.Player.MostPlotsUnlocked.Value < 9);
 
             })
@@ -197,7 +197,7 @@ public class GachaBoxManager : MonoBehaviour
             .AddTo(this);
 
         // Make sure the cost of coincash can never go below minimum
-        var minCoinPrice = Big.BigDouble.create(1f, g.settings.MinimumExponentForCashGachaPurchase);
+        var minCoinPrice = BigDouble.create(1f, g.settings.MinimumExponentForCashGachaPurchase);
         g.Player.CoinGachaPrice.Value = BigDouble.Max(g.Player.CoinGachaPrice.Value, minCoinPrice);
         
         g.Player.Money
@@ -467,7 +467,7 @@ public class GachaBoxManager : MonoBehaviour
         // (100, -100). x moves by -100 per column and y by +100 per row. p.Position must be below
         // gridSize squared, or the lookup goes out of range.
         float gridSize = gacha.cardGridSize(p.PreviousLevel);
-        float dividor = gridSize / 2;
+        float halfGridSize = gridSize / 2;
         float w = m_currentPieceFrame.GetComponent<RectTransform>().rect.width * (gridSize - 1);
 
         float startW = w / 2;
@@ -484,14 +484,13 @@ public class GachaBoxManager : MonoBehaviour
                 float yPos = startH + ((j % gridSize) * pieceSize);
                 cnt++;
 
-                Vector3 v3 = new Vector3(xPos, yPos, 0);
-                poses.Add(v3);
+                poses.Add(new Vector3(xPos, yPos, 0));
             }
         }
         
         m_currentPlotPicture.transform.localPosition = poses[p.Position];
         // The crop image is scaled by half the grid size, for example 1.5 on a 3x3 grid.
-        m_currentPlotPicture.transform.localScale = new Vector3(dividor, dividor, 0);
+        m_currentPlotPicture.transform.localScale = new Vector3(halfGridSize, halfGridSize, 0);
 
         // The card first shows the state before this piece; the new piece is added at the end of
         // the sequence.
@@ -650,7 +649,7 @@ public class GachaBoxManager : MonoBehaviour
         }
 
         //showing puzzle piece
-        if (p.PreviousLevel != 0)
+        if (p.PreviousLevel != CardLevel.Locked)
         {
             Transform maskTransf = m_currentPuzzleCard.transform.Find("fgMask");
             int position = p.Position + 1;

@@ -15,7 +15,7 @@ public class GameAnalytics : IInitializable {
     [Inject(Id = "Root")] GameObject root;
 
     [Inject] FacebookService FBService;
-    [Inject] GachaService cacaService;
+    [Inject] GachaService gachaService;
     [Inject] GiftingService giftingService;
     [Inject] BaseData Data;
     [Inject] GameService game;
@@ -247,24 +247,24 @@ public class GameAnalytics : IInitializable {
             analytics.trackEvent("GachaBoxGained", newBox.asDictionary(), 0);
         }).AddTo(root);
 
-        cacaService.AddedPieces
+        gachaService.AddedPieces
         .Subscribe(added => {
             analytics.trackEvent("NewPuzzlePiece", added.asDictionary(), 0);
         }).AddTo(root);
 
-        cacaService.DuplicatePieces
+        gachaService.DuplicatePieces
         .Subscribe(dup => {
             analytics.trackEvent("DuplicatePieces", dup.asDictionary(), 0);
         }).AddTo(root);
 
-        cacaService.CurrentCollectionLevel
+        gachaService.CurrentCollectionLevel
         .Skip(1)
         .Subscribe(level => {
             analytics.trackEvent("NewCollectionLevel", new Dictionary<string,string>() {
             {"New_Collection_level", level.ToString()}}, 0);
         }).AddTo(root);
 
-        cacaService.CurrentPlatinumLevel
+        gachaService.CurrentPlatinumLevel
         .Skip(1)
         .Subscribe(level => {
             analytics.trackEvent("NewPlatinumLevel", new Dictionary<string,string>() {
@@ -336,9 +336,9 @@ public class GameAnalytics : IInitializable {
             PlotManager pm = plotKv.Value.GetComponent<PlotManager>();
             // This is the profit of one production run divided by the ingredient ready time. Only
             // its exponent is reported, and exponents of 0 or less become "0".
-            BigDouble expsPerTenSeconds = pm.profit(pm.State.ProductionAmount.Value) / (BigDouble)(double)pm.IngredientReadyTime.Value;
+            BigDouble profitPerSecond = pm.profit(pm.State.ProductionAmount.Value) / (BigDouble)pm.IngredientReadyTime.Value;
 
-            string expsPerSec = expsPerTenSeconds.exponent > 0 ? expsPerTenSeconds.exponent.ToString() : "0";
+            string expsPerSec = profitPerSecond.exponent > 0 ? profitPerSecond.exponent.ToString() : "0";
             // Plots without a farmer report "0" whatever their profit.
             if (!pm.State.Farmer.Value) {
                 expsPerSec = "0";

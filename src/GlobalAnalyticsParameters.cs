@@ -13,7 +13,7 @@ public class GlobalAnalyticsParameters : GameAnalyticsParameters
     FacebookService FBService;
 
     [Inject]
-    GachaService cacaService;
+    GachaService gachaService;
 
     [Inject]
     GameService game;
@@ -99,9 +99,9 @@ public class GlobalAnalyticsParameters : GameAnalyticsParameters
         p.Add ("Review_State", player.ReviewState.Value.ToString ());
         p.Add ("Has_Reviewed", player.HasReviewed.Value.ToString ());
         p.Add ("Notifications_Decided", player.NotificationDecision.Value.ToString ());
-        p.Add ("Collection_Level", cacaService.CurrentCollectionLevel.ToString ());
-        p.Add ("Platinum_Level", cacaService.CurrentPlatinumLevel.ToString ());
-        p.Add ("Collection_Progress", cacaService.CurrentLevelIngredients.Value.ToString ());
+        p.Add ("Collection_Level", gachaService.CurrentCollectionLevel.ToString ());
+        p.Add ("Platinum_Level", gachaService.CurrentPlatinumLevel.ToString ());
+        p.Add ("Collection_Progress", gachaService.CurrentLevelIngredients.Value.ToString ());
         p.Add ("Unopened_Gacha", player.UnopenedNormalGachaBoxes.Value.ToString ());
         // Gifts_Waiting reads the static gifts collection, not the injected instance; null counts
         // as 0.

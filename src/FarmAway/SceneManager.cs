@@ -49,7 +49,7 @@ namespace FarmAway
 				.Select (_ => status);
 		}
 
-		static System.Collections.IEnumerator loadScene( AsyncOperation status ) 
+		static IEnumerator loadScene( AsyncOperation status ) 
 		{
 			yield return status; 
 			Debug.Log("Loading complete");
@@ -61,8 +61,7 @@ namespace FarmAway
 		    {
 			    // A value of the wrong type makes the cast throw, which falls back to the
 			    // defaults, as does a null value.
-			    var obj = arguments != null ? (T)arguments : defaultArguments ();
-			    return obj;
+			    return arguments != null ? (T)arguments : defaultArguments ();
 		    }
 		    catch (Exception)
 		    {
