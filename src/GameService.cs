@@ -49,7 +49,7 @@ public class GameService : IInitializable {
 
 	private BigDouble m_prestigeDenominator;
 
-	public Big.BigDouble SunEventProfit = 0L;
+	public BigDouble SunEventProfit = 0L;
 
 	/// <summary>
 	/// A property built from Never starts with no value, so subscribers stay silent until something
@@ -88,7 +88,7 @@ public class GameService : IInitializable {
 	public ReactiveProperty<bool> RainEventOn;
 	public ReactiveProperty<bool> PayDayTimerOn;
 
-	public ReactiveProperty<Big.BigDouble> seedsFromPrestige;
+	public ReactiveProperty<BigDouble> seedsFromPrestige;
 
 	public HarvestManager m_hm;
 	private FriendFarmerManager m_ffm;
@@ -133,7 +133,7 @@ public class GameService : IInitializable {
 		lastSecsAwayFromGame = 0f;
 		lastSecsAwayWithRain = 0f;
 
-		seedsFromPrestige = new ReactiveProperty<Big.BigDouble>(0L);
+		seedsFromPrestige = new ReactiveProperty<BigDouble>(0L);
 
 		m_hm = GameObject.Find("HarvestManager").GetComponent<HarvestManager>();
 		m_ffm = GameObject.Find("Facebook").GetComponent<FriendFarmerManager>();
@@ -437,7 +437,6 @@ public class GameService : IInitializable {
 
 
 	public BigDouble calculateNewPrestigePoints(BigDouble currentGenerationEarnings) {
-		BigDouble prestigePoints = currentGenerationEarnings;
 		BigDouble denominator = m_prestigeDenominator;
 		double root = settings.PrestigePointFormulaRoot;
 		int intersect = settings.PrestigePointFormulaIntersect;
@@ -447,7 +446,7 @@ public class GameService : IInitializable {
 		// Seeds are 1337 × (earnings / denominator)^root, rounded, plus the intercept. With a
 		// denominator exponent of 6, a root of 0.5 and an intercept of 0, earnings of 4e6 give
 		// 1337 × 4^0.5 = 2674 seeds. Zero earnings still yield the intercept.
-		return ((coefficient * BigDouble.Pow((prestigePoints / denominator), root)).RoundSmall(200) + intersect);
+		return ((coefficient * BigDouble.Pow((currentGenerationEarnings / denominator), root)).RoundSmall(200) + intersect);
 	}
 
 	public void DoPrestige() {
@@ -1000,7 +999,7 @@ public class GameService : IInitializable {
 			// The texture is destroyed only if the save succeeds. If the save throws, the texture
 			// is kept.
 			UnityEngine.Object.Destroy(tex);
-		} catch (System.Exception e) {
+		} catch (Exception e) {
 			Debuggable.debug(this, "Caught exception " + e.Message + " while trying to save and release profile picture texture for " + FBID);
 		}
 	}
@@ -1018,7 +1017,7 @@ public class GameService : IInitializable {
 
 	public void ShowClouds() {
 		GameObject fadeScreen = instantiator.Instantiate("loadingScreenCanvas");
-		fadeScreen.transform.SetParent((Transform)null, false);
+		fadeScreen.transform.SetParent(null, false);
 		TransitionAnimator transition = TransitionAnimator.FromGameObject(fadeScreen);
 		transition.StartTransition();
 	}

@@ -111,7 +111,7 @@ public class GiftingManager : MonoBehaviour
                 {
                     // New-mail and idle buttons are exclusive; exactly one is active for any
                     // count.
-                    MoleButtonNewMail.gameObject.SetActive(!(count == 0));
+                    MoleButtonNewMail.gameObject.SetActive(count != 0);
                     MoleButtonIdle.gameObject.SetActive(count == 0);
                     MoleGiftCounter.text = count.ToString();
                 }).AddTo(this);
@@ -468,23 +468,23 @@ public class GiftingManager : MonoBehaviour
 
     #region Helper (Editor)
 
-    private void ToggleBlockingState(bool blocking)
+    private void ToggleBlockingState(bool interactable)
     {
         foreach (GiftMenuItem gm in gifting.ReceiveItems)
         {
             // The value passed in means "interactable", so false locks every item.
-            gm.gameObject.GetComponent<Button>().interactable = blocking;
+            gm.gameObject.GetComponent<Button>().interactable = interactable;
         }
 
         foreach (SendGiftMenuItem sgm in gifting.SendItems)
         {
-            sgm.gameObject.GetComponent<Button>().interactable = blocking;
+            sgm.gameObject.GetComponent<Button>().interactable = interactable;
         }
 
-        InboxToggle.interactable = blocking;
-        SendboxToggle.interactable = blocking;
+        InboxToggle.interactable = interactable;
+        SendboxToggle.interactable = interactable;
 
-        BackButtonSpecial.interactable = blocking;
+        BackButtonSpecial.interactable = interactable;
     }
 
     #endregion
