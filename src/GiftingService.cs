@@ -241,9 +241,9 @@ public class GiftingService : IInitializable {
 		string randomRewardPopupText = loc.Text ("mailboxMole.randomReward");
 		foreach (GiftMenuItem itm in items) {
 			yield return new WaitForSeconds (0.25f); //yield before returning request
-			FriendFarmer isEm;
-			if(game.Player.FriendFarmers.TryGetValue(itm.Gift.FromID, out isEm)) {
-				itm.dataObjName.Write(isEm.Name);
+			FriendFarmer sender;
+			if(game.Player.FriendFarmers.TryGetValue(itm.Gift.FromID, out sender)) {
+				itm.dataObjName.Write(sender.Name);
 				itm.OpenGift ();
 
 				while (itm.Opening) {
@@ -321,16 +321,16 @@ public class GiftingService : IInitializable {
 		int ranNum = GachaService.RandomNumber(1,upperlimit);
 
 		int index = m_giftRandomizer.First(entry => { return entry.Item1.ContainsValue(ranNum); }).Item2;
-		GiftData gd1 = m_giftDatas[index];
+		GiftData picked = m_giftDatas[index];
 
-		if (gd1.reward.RewardType == IAPRewardType.addToShoeboxes && (game.Player.MostPlotsUnlocked.Value < 9)) {
+		if (picked.reward.RewardType == IAPRewardType.addToShoeboxes && (game.Player.MostPlotsUnlocked.Value < 9)) {
 			// After 200 rerolls it falls back to the heaviest-weighted gift to stop the recursion,
 			// even if that gift is also a shoebox reward.
 			if (triedTimes < 200) {
 				return RandomizeGift (triedTimes + 1);
 			} else {
 				int highestWeight = 0;
-				GiftData heavy = gd1;
+				GiftData heavy = picked;
 				for (int i = 0; i < m_giftDatas.Count; i++) {
 					if (m_giftDatas [i].weight > highestWeight) {
 						heavy = m_giftDatas [i];

@@ -92,11 +92,11 @@ public class MasteryCardImageManager : MonoBehaviour
         cgc.data = cd;
         cgc.name = "Card" + cd.IngredientName;
         // Get texture
-        var texA = cgc.GetTexture(cardRenderer);
+        var texture = cgc.GetTexture(cardRenderer);
         // Destroy object
         cgo.DestroyAndNotify();
 
-        return texA;
+        return texture;
     }
     
     public GameObject GetPlotImageObject(Texture tex, string ingredient)

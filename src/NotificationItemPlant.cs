@@ -12,9 +12,9 @@ public class NotificationItemPlant : MonoBehaviour
     /// Clip choice: an explicit clip first, then the random clips if set, otherwise the dynamic
     /// clip.
     /// </summary>
-    public void SetupNotification(string st, Playable clip = null, GameObject plotImg = null)
+    public void SetupNotification(string text, Playable clip = null, GameObject plotImg = null)
     {
-        NotificationText.text = st;
+        NotificationText.text = text;
         (clip != null ? clip : Clips ? (Playable) Clips : Clip).Play();
         
         // Reparents with worldPositionStays false so the plot image takes on the node's layout.

@@ -118,7 +118,7 @@ public class NotificationService : IInitializable {
             // cancel loop never reaches.
             if (localNotifications.Count() > MAX_NOTIFICATIONS)
             {
-                throw new System.SystemException("Too many notifications");
+                throw new SystemException("Too many notifications");
             }
 
             // The index becomes the notification id, keeping ids within 0 to MAX_NOTIFICATIONS -

@@ -40,8 +40,7 @@ public class OfferManager : IInitializable
     {
         var lines = TSVParser.parser.parseResource("offers").Skip(1);
         var items = lines.Select(line => new OfferData(line[0], float.Parse(line[1]), line[2], line[3], line[4])).ToList();
-        var stuff = items.ToDictionary(t => t.ProductID, t => t);
-        return stuff;
+        return items.ToDictionary(t => t.ProductID, t => t);
     }
 
     public void Initialize ()
@@ -84,7 +83,7 @@ public class OfferManager : IInitializable
 
         // When the offer ends the stored id is reset to "none", which the filter above ignores.
         game.OfferOn
-            .Where(offerOn => offerOn == false)
+            .Where(offerOn => !offerOn)
             .Subscribe(_ => game.Player.CurrentOfferBundleID.Value = "none")
             .AddTo(root);
     }
@@ -202,10 +201,10 @@ public class OfferData
     public string LocText;
     public string LocThankYou;
 
-    public OfferData(string id, float d, string title, string text, string thanks)
+    public OfferData(string id, float duration, string title, string text, string thanks)
     {
         ProductID = id;
-        OfferDuration = d;
+        OfferDuration = duration;
         LocTitle = title;
         LocText = text;
         LocThankYou = thanks;

@@ -20,7 +20,7 @@ public class OmniataChannels : IInitializable {
                   + "api_key=" + getOmniataAPIKey() 
                   + "&channel_id=" + id
                   + "&uid=" + Data.playerId;
-        return UniRx.ObservableWWW.GetWWW(url);
+        return ObservableWWW.GetWWW(url);
     }
 
     public IObservable<WWW> configChannel() {

@@ -57,36 +57,36 @@ public class PetManager : MonoBehaviour
     /// <summary>
     /// Called once per spawned pet, so each pet gets its own set of subscriptions.
     /// </summary>
-    void InitializeSoundTriggers(int i)
+    void InitializeSoundTriggers(int pet)
     {
         // Sun
-        game.SunEventOn.Where(on => on == true)
+        game.SunEventOn.Where(on => on)
             .Select(_ => "Sun")
-            .Subscribe(trigger => { SetTrigger(trigger, i); })
+            .Subscribe(trigger => { SetTrigger(trigger, pet); })
             .AddTo(this);
 
         // Skip(1) drops the first "off" value so the pet does not go to Idle straight away.
-        game.SunEventOn.Where(on => on == false).Skip(1)
+        game.SunEventOn.Where(on => !on).Skip(1)
             .Select(_ => "Idle")
-            .Subscribe(trigger => { SetTrigger(trigger, i); })
+            .Subscribe(trigger => { SetTrigger(trigger, pet); })
             .AddTo(this);
 
         // Outhouse
         game.UI.ObjectClicks
             .Where(obj => obj == "Outhouse")
             .Select(_ => "Poop")
-            .Subscribe(trigger => { SetTrigger(trigger, i); })
+            .Subscribe(trigger => { SetTrigger(trigger, pet); })
             .AddTo(this);
     }
 
     /// <summary>
     /// Null checks cover events that arrive before the matching pet exists.
     /// </summary>
-    private void SetTrigger(string trig, int i)
+    private void SetTrigger(string trig, int pet)
     {
-        if (i == 1 && m_catAnimator != null)
+        if (pet == 1 && m_catAnimator != null)
             m_catAnimator.SetTrigger(trig);
-        else if (i == 2 && m_dogAnimator != null)
+        else if (pet == 2 && m_dogAnimator != null)
             m_dogAnimator.SetTrigger(trig);
     }
 

@@ -22,13 +22,13 @@ public class PlayerGoalState
 
     public PlayerGoalState(
         string id, BigDouble currentAmount, BigDouble targetAmount, float cooldown,
-        bool cs, bool seen, long timeStamp, string crop)
+        bool claimedOrSkipped, bool seen, long timeStamp, string crop)
     {
         this.id = id;
         CurrentAmount = new ReactiveProperty<BigDouble>(currentAmount);
         TargetAmount = targetAmount;
         CooldownTimer = new ReactiveProperty<float>(cooldown);
-        ClaimedOrSkipped = cs;
+        ClaimedOrSkipped = claimedOrSkipped;
         GoalSeen = seen;
         CreatedTimeStamp = timeStamp;
         CropName = crop;

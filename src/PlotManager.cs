@@ -398,7 +398,7 @@ public class PlotManager : MonoBehaviour {
 	}
 
 	private static double log10(BigDouble value) {
-		double numerator = (double)value.numerator;
+		double numerator = value.numerator;
 		return numerator <= 0.0 ? 0.0 : Math.Log10(numerator) + (double)value.exponent;
 	}
 
