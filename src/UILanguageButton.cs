@@ -28,7 +28,7 @@ public class UILanguageButton : MonoBehaviour
 		this.game = gameService;
 		// The index must be valid for SupportedLanguages; the name builds the "UI.Language." key
 		// shown on the button.
-		string value = localizationService.SupportedLanguages[i];
-		this.language.text = localizationService.Text("UI.Language." + value, new object[0]);
+		string languageName = localizationService.SupportedLanguages[i];
+		this.language.text = localizationService.Text("UI.Language." + languageName, new object[0]);
 	}
 }

@@ -65,7 +65,7 @@ public class UnityMLManager : IInitializable
 
 	private void BindSubscribers()
 	{
-		(from canInit in this.unityAds.UnityAdsInitialized.CombineLatest(this.game.InternetConnectionAvailable, (bool inited, bool connected) => (!inited) ? false : connected)
+		(from canInit in this.unityAds.UnityAdsInitialized.CombineLatest(this.game.InternetConnectionAvailable, (bool inited, bool connected) => inited && connected)
 		where canInit
 		select canInit).Subscribe(delegate(bool _)
 		{
@@ -84,7 +84,7 @@ public class UnityMLManager : IInitializable
 			this.ParseNewPlotDatas(diff);
 		}).AddTo(this.root.gameObject);
 		(from diff in (from diff in this.game.Player.TutorialDifficulty.Pairwise<int>()
-		where !(diff.Previous == diff.Current)
+		where diff.Previous != diff.Current
 		select diff).DelayFrame(1, FrameCountType.Update)
 		select diff).Subscribe(delegate(Pair<int> diff)
 		{

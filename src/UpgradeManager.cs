@@ -82,8 +82,8 @@ public class UpgradeManager : MonoBehaviour {
         var hs = (int) timeSpan.TotalHours;
         var hours = hs > 0 ? String.Format("{0}h", hs) : String.Empty;
         var minutes = hs > 0 || timeSpan.Minutes > 0 ? String.Format("{0}m", timeSpan.Minutes) : String.Empty;
-        var seconds01 = Math.Max (0, timeSpan.Seconds) + "s";
-        return hours + minutes + seconds01;
+        var secondsText = Math.Max (0, timeSpan.Seconds) + "s";
+        return hours + minutes + secondsText;
     }
 
     public void SetupPanel(PlotManager pm)

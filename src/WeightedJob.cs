@@ -30,7 +30,7 @@ class WeightedJob
     public IObservable<float> weightedJob()
     {
         // Emits 0, the job's values times Weight, then Weight, each delayed 10 ms.
-        return Observable.Return((float)0).Delay(TimeSpan.FromMilliseconds(stepSize)).Concat(this.job.Select(p => p * this.Weight).Delay(TimeSpan.FromMilliseconds(stepSize))).Concat(Observable.Return(this.Weight).Delay(TimeSpan.FromMilliseconds(stepSize)));
+        return Observable.Return(0f).Delay(TimeSpan.FromMilliseconds(stepSize)).Concat(this.job.Select(p => p * this.Weight).Delay(TimeSpan.FromMilliseconds(stepSize))).Concat(Observable.Return(this.Weight).Delay(TimeSpan.FromMilliseconds(stepSize)));
     }
 
     public static IObservable<float> AsObservable(IEnumerable<WeightedJob> jobs)

@@ -97,8 +97,8 @@ public class WelcomeBackManager : MonoBehaviour {
         // With 100 uncollected and multiplier 2, the roll runs from 100 to 200 at a speed of 50
         // per second. Speed is always half the start value, so a roll lasts 2 × (multiplier − 1)
         // seconds, and multiplier 1 ends on the next frame.
-        m_maxProfitRollValue = (BigDouble)(double)multiplier * m_profitRollValue.Value;
-        m_textRollSpeed = m_maxProfitRollValue / (BigDouble)(double)(2 * multiplier);
+        m_maxProfitRollValue = (BigDouble)multiplier * m_profitRollValue.Value;
+        m_textRollSpeed = m_maxProfitRollValue / (BigDouble)(2 * multiplier);
         m_rollText = true;
     } 
 
