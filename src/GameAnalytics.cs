@@ -283,8 +283,8 @@ public class GameAnalytics : IInitializable {
             }).AddTo(root);
         });
 
-        XPromoPlugin.XPromoActions.Subscribe(XPromoAction => {
-            analytics.trackEvent("X_Promo_Action", XPromoAction.asDictionary(), 0);
+        XPromoPlugin.XPromoActions.Subscribe(action => {
+            analytics.trackEvent("X_Promo_Action", action.asDictionary(), 0);
         }).AddTo(root);
 
         giftingService.GiftOpened
